@@ -65,7 +65,7 @@ namespace ScanControl_ConsoleSample
         {
             WriteLog("Scanning...");
             int nTimeout = 300;
-            ImageType imageType = ImageType.CROP_UNIFY;
+            ImageType imageType = ImageType.PNG;
             // If no input file name, control will use default file path.
             string myPictures = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             string sInputFileName = DateTime.Now.ToString("yyyyMMdd-HHmmss", CultureInfo.InvariantCulture) + ".png";

@@ -420,6 +420,26 @@ namespace ZenlaVio
         // A6 scan image and then post the event
         ReturnCode A6StartScan(int dpi)
         {
+            var ret = A6CheckScan(currentScanner, dpi);
+            if (ret != ReturnCode.Success)
+            {
+                return ret;
+            }
+
+            // Stop button monitor thread to avoid sdk confliction
+            A6Manager.StopButtonWorker();
+
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += A6Worker_DoWork;
+            worker.RunWorkerCompleted += A6Worker_RunWorkerCompleted;
+            worker.RunWorkerAsync(dpi);
+
+            return ReturnCode.Success;
+        }
+
+        // Checks before an A6 scan, for StartScan and ScanForm
+        internal static ReturnCode A6CheckScan(ScannerType currentScanner, int dpi)
+        {
             if (dpi < 300)
             {
                 Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "A6StartScan() dpi is too small!");
@@ -443,54 +463,12 @@ namespace ZenlaVio
                 return ret;
             }
 
-            // Stop button monitor thread to avoid sdk confliction
-            A6Manager.StopButtonWorker();
-
-            BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += A6Worker_DoWork;
-            worker.RunWorkerCompleted += A6Worker_RunWorkerCompleted;
-            worker.RunWorkerAsync(dpi);
-
             return ReturnCode.Success;
         }
 
         void A6Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var result = e.Result as A6ScanResult;
-
-            ScanCompletedEventArgs args = new ScanCompletedEventArgs();
-            if (result != null)
-            {
-                args.Result = result.Status;
-
-                if (result.Image != null)
-                {
-                    args.Result = AutoCropNet.AutoCrop(result.Image, out result.Image);
-                    if (args.Result == ReturnCode.Success)
-                    {
-                        if (string.IsNullOrEmpty(saveFileName))
-                        {
-                            // Save image to stream
-                            args.Result = BitmapHelper.SaveToBase64(result.Image, imageType, out string base64str);
-                            if (args.Result == ReturnCode.Success)
-                            {
-                                args.ImageData = new[] { base64str };
-                            }
-                        }
-                        else
-                        {
-                            // Save image to file
-                            args.Result = BitmapHelper.SaveToFile(result.Image, imageType, saveFileName);
-                            if (args.Result == ReturnCode.Success)
-                            {
-                                args.FileName = new[] { saveFileName };
-                            }
-                        }
-                    }
-
-                    result.Image?.Dispose();
-                }
-            }
+            ScanCompletedEventArgs args = A6ScanCompleted(currentScanner, e.Result as A6ScanResult, imageType, saveFileName);
 
             ScanCompleted?.Invoke(this, args);
 
@@ -503,11 +481,33 @@ namespace ZenlaVio
 
         void A6Worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            e.Result = A6Scan(currentScanner, (int)e.Argument);
+        }
+
+        // A6 scan, for StartScan and ScanForm
+        internal static A6ScanResult A6Scan(ScannerType currentScanner, int dpi)
+        {
             Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "A6 Scan()...");
-            var dpi = (int)e.Argument;
             var ret = A6Manager.Scan(currentScanner == ScannerType.SollaNo_A6_73C, (ushort)dpi, out var image);
-            e.Result = new A6ScanResult { Status = ret, Image = image };
             Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "A6 Scan() result=" + ret);
+            return new A6ScanResult { Status = ret, Image = image };
+        }
+
+        // Crop and save the image of an A6 scan, for StartScan and ScanForm
+        internal static ScanCompletedEventArgs A6ScanCompleted(ScannerType currentScanner, A6ScanResult result, ImageType imageType, string saveFileName)
+        {
+            ScanCompletedEventArgs args = new ScanCompletedEventArgs();
+            if (result != null)
+            {
+                args.Result = result.Status;
+
+                if (result.Image != null)
+                {
+                    args = ScanCompletedEventArgs.FromResult(currentScanner, new List<Bitmap> { result.Image }, imageType, saveFileName);
+                    result.Image?.Dispose();
+                }
+            }
+            return args;
         }
 
         // Scan image with TWAIN and then post the event
@@ -519,6 +519,25 @@ namespace ZenlaVio
                 return ReturnCode.ScannerOpenFailed;
             }
 
+            var check = TwainCheckScan(twain, currentScanner);
+            if (check != ReturnCode.Success)
+            {
+                return check;
+            }
+
+            twain.TransferImage += Twain_TransferImage;
+            twain.ScanningComplete += Twain_ScanningComplete;
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += S602Worker_DoWork;
+            worker.RunWorkerCompleted += S602Worker_RunWorkerCompleted;
+            worker.RunWorkerAsync(dpi);
+
+            return ReturnCode.Success;
+        }
+
+        // Checks before a TWAIN scan, for StartScan and ScanForm
+        internal static ReturnCode TwainCheckScan(Twain twain, ScannerType currentScanner)
+        {
             // Try to attach twain dll
             try
             {
@@ -529,7 +548,7 @@ namespace ZenlaVio
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "TwainStartScan() fail to open twain: " + e);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "TwainStartScan() fail to open twain: " + e);
             }
 
             // Check if calibrate is needed
@@ -554,7 +573,7 @@ namespace ZenlaVio
                 }
                 catch (Exception e)
                 {
-                    Logger.WriteLog(LOG_LEVEL.LL_ERROR, "TwainStartScan() cannot detect calibrate: " + e);
+                    Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "TwainStartScan() cannot detect calibrate: " + e);
                     return ReturnCode.OtherError;
                 }
             }
@@ -586,17 +605,10 @@ namespace ZenlaVio
                 }
                 catch (Exception e)
                 {
-                    Logger.WriteLog(LOG_LEVEL.LL_ERROR, "TwainStartScan() cannot detect paper: " + e);
+                    Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "TwainStartScan() cannot detect paper: " + e);
                     return ReturnCode.OtherError;
                 }
             }
-
-            twain.TransferImage += Twain_TransferImage;
-            twain.ScanningComplete += Twain_ScanningComplete;
-            BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += S602Worker_DoWork;
-            worker.RunWorkerCompleted += S602Worker_RunWorkerCompleted;
-            worker.RunWorkerAsync(dpi);
 
             return ReturnCode.Success;
         }
@@ -620,9 +632,14 @@ namespace ZenlaVio
 
         void S602Worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            e.Result = TwainScan(twain, currentScanner, (int)e.Argument);
+        }
+
+        // TWAIN scan with the model's settings, for StartScan and ScanForm
+        internal static ReturnCode TwainScan(Twain twain, ScannerType currentScanner, int dpi)
+        {
             Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "Twain Scan()...");
 
-            var dpi = (int)e.Argument;
             ReturnCode ret;
             try
             {
@@ -696,11 +713,11 @@ namespace ZenlaVio
             }
             catch (Exception e2)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "Twain StartScanning() other error: " + e2);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "Twain StartScanning() other error: " + e2);
                 ret = ReturnCode.OtherError;
             }
-            e.Result = ret;
             Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "Twain Scan() result=" + ret);
+            return ret;
         }
 
         void Twain_ScanningComplete(object sender, ScanningCompleteEventArgs e)
@@ -784,7 +801,7 @@ namespace ZenlaVio
                 }
                 catch (Exception e)
                 {
-                    Logger.WriteLog(LOG_LEVEL.LL_ERROR, "IsCalibrateNeeded() twain error: " + e);
+                    Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "IsCalibrateNeeded() twain error: " + e);
                     // Open twain error, means device is attached to other process
                     return ReturnCode.ScannerOpenFailed;
                 }

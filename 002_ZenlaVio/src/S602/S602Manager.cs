@@ -38,7 +38,7 @@ namespace ZenlaVio.S602
                 var info = new SCANAPI_VERSION_INFO { wMajor = 1, wMinor = 0, wRelease = 1, wBuilt = 0 };
                 var result = _functionTable.Register(ref info);
 
-                if (result != SCANAPI_RET.DRIVER_SUCCESS)
+                if (result != SCANAPI_RET.SUCCESS)
                 {
                     Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "S602 Register return=" + result);
                     return ReturnCode.OtherError;
@@ -54,7 +54,7 @@ namespace ZenlaVio.S602
 
                 result = _functionTable.ScannerEventCallback(_callbakckFP, IntPtr.Zero, true);
 
-                if (result != SCANAPI_RET.DRIVER_SUCCESS)
+                if (result != SCANAPI_RET.SUCCESS)
                 {
                     Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "S602 register event callback return=" + result);
                     return ReturnCode.OtherError;
@@ -63,12 +63,12 @@ namespace ZenlaVio.S602
             catch (DllNotFoundException ex)
             {
                 //遺失的Dll
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 InitialSdk() DllNotFoundException: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 InitialSdk() DllNotFoundException: " + ex);
                 return ReturnCode.DllNotFound;
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 InitialSdk() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 InitialSdk() error: " + ex);
                 ClearFunctionTable();
                 return ReturnCode.OtherError;
             }
@@ -97,7 +97,7 @@ namespace ZenlaVio.S602
 
                 result = _functionTable.Unregister();
 
-                if (result != SCANAPI_RET.DRIVER_SUCCESS)
+                if (result != SCANAPI_RET.SUCCESS)
                 {
                     Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "S602 Unregister() return=" + result);
                     return ReturnCode.OtherError;
@@ -105,7 +105,7 @@ namespace ZenlaVio.S602
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 UninitialSdk() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 UninitialSdk() error: " + ex);
                 return ReturnCode.OtherError;
             }
             finally
@@ -134,11 +134,11 @@ namespace ZenlaVio.S602
                 var result = _functionTable.TestUnitReady();
                 _functionTable.Lock(false);
 
-                return result == SCANAPI_RET.DRIVER_SUCCESS ? ReturnCode.Success : ReturnCode.ScannerOpenFailed;
+                return result == SCANAPI_RET.SUCCESS ? ReturnCode.Success : ReturnCode.ScannerOpenFailed;
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 TestUnitReady() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 TestUnitReady() error: " + ex);
                 return ReturnCode.OtherError;
             }
         }
@@ -169,7 +169,7 @@ namespace ZenlaVio.S602
             {
                 var result = _functionTable.GetDeviceStatus(source, ref info);
 
-                if (result != SCANAPI_RET.DRIVER_SUCCESS)
+                if (result != SCANAPI_RET.SUCCESS)
                 {
                     Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "S602 GetDeviceStatus() result=" + result);
                     return ReturnCode.OtherError;
@@ -200,7 +200,7 @@ namespace ZenlaVio.S602
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 GetDeviceStatus() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 GetDeviceStatus() error: " + ex);
                 return ReturnCode.OtherError;
             }
         }
@@ -230,7 +230,7 @@ namespace ZenlaVio.S602
 
                 switch (result)
                 {
-                    case SCANAPI_RET.DRIVER_SUCCESS:
+                    case SCANAPI_RET.SUCCESS:
                         return ReturnCode.Success;
                     case SCANAPI_RET.DRIVER_BUSY:
                         return ReturnCode.Busy;
@@ -242,7 +242,7 @@ namespace ZenlaVio.S602
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 DoCalibration() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 DoCalibration() error: " + ex);
                 return ReturnCode.OtherError;
             }
         }
@@ -265,7 +265,7 @@ namespace ZenlaVio.S602
                 IntPtr lpCalibrateInfo = IntPtr.Zero;
                 var result = _functionTable.GetCalibrationInfo(wDuplex, ref lpCalibrateInfo);
 
-                if (result == SCANAPI_RET.DRIVER_SUCCESS)
+                if (result == SCANAPI_RET.SUCCESS)
                 {
                     var info = Marshal.PtrToStructure<CalibrateInfo>(lpCalibrateInfo);
 
@@ -301,7 +301,7 @@ namespace ZenlaVio.S602
             {
                 var result = _functionTable.GetDeviceSerialNumber(ref pszSerialNumber, ref pszSerialNumberLength);
 
-                if (result == SCANAPI_RET.DRIVER_SUCCESS)
+                if (result == SCANAPI_RET.SUCCESS)
                 {
                     return Encoding.ASCII.GetString(pszSerialNumber);
                 }
@@ -310,7 +310,7 @@ namespace ZenlaVio.S602
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.LL_ERROR, "S602 GetSerial() error: " + ex);
+                Logger.WriteLog(LOG_LEVEL.LL_SERIOUS_ERROR, "S602 GetSerial() error: " + ex);
             }
 
             return null;

@@ -212,6 +212,14 @@ namespace ZenlaVio.S602
         public ZenlaVio.S602.SCANAPI_MODE Mode;
     }
 
+    /// <summary>
+    /// Argument of SFT_pfnSAAStartScan; only its flag word is declared.
+    /// </summary>
+    public struct SAA_MULTI_STREAM_SETTING
+    {
+        public ZenlaVio.S602.MultiStreamSettingFlag Flag;
+    }
+
     public struct SAA_SOURCE_CAP
     {
         public ZenlaVio.S602.HardwareCapability HwCap;
@@ -236,6 +244,14 @@ namespace ZenlaVio.S602
         public ZenlaVio.S602.MultiStreamScanAdvancedFlag advance_flag;
         public byte bMultiExposureTimes;
         public byte bIndexOfFrame;
+    }
+
+    /// <summary>
+    /// Argument of SFT_pfnShowColorDropoutUI; only its flag word is declared.
+    /// </summary>
+    public struct SAADropoutUIInfo
+    {
+        public ZenlaVio.S602.DropoutUiFlag Flag;
     }
 
     public enum SCANAPI_ADF_ACTION
@@ -681,6 +697,14 @@ namespace ZenlaVio.S602
         public byte bBoundary;
         [MarshalAs(UnmanagedType.Bool)]
         public bool fPreview;
+    }
+
+    /// <summary>
+    /// Argument of SFT_pfnStartScan; only its flag word is declared.
+    /// </summary>
+    public struct SCANAPI_STARTSCAN
+    {
+        public ZenlaVio.S602.ScanFlag Flag;
     }
 
     /// <summary>
