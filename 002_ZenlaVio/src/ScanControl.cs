@@ -119,6 +119,13 @@ namespace ZenlaVio
                 {
                     currentScanner = scannerType;
                     isOpened = true;
+
+                    // Report the buttons of the models that support them
+                    if (Constants.SUPPORT_BUTTON && (Constants.SUPPORT_A673F_BUTTON || scannerType != ScannerType.SollaNo_A6_73F))
+                    {
+                        A6Manager.ButtonEvent += OnButtonEvent;
+                    }
+                    A6Manager.StartButtonWorker();
                 }
                 return retCode;
             }
@@ -138,8 +145,8 @@ namespace ZenlaVio
                     Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "Starting MessageHandler in STA...");
                     staThread = new Thread(() =>
                     {
-                        messageWindow = new MessageHandler();  // Put in STA thread
                         guiDispatcher = Dispatcher.CurrentDispatcher;
+                        messageWindow = new MessageHandler();  // Put in STA thread
                         Dispatcher.Run();
                     });
                     staThread.SetApartmentState(ApartmentState.STA);
@@ -217,6 +224,8 @@ namespace ZenlaVio
             Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "Close()...");
             if (ScannerId.IsA6SDK(currentScanner))
             {
+                A6Manager.StopButtonWorker();
+                A6Manager.ButtonEvent -= OnButtonEvent;
                 A6Manager.Abort(currentScanner == ScannerType.SollaNo_A6_73C);
             }
             else if (currentScanner == ScannerType.SollaNo_A6_7P3)
@@ -267,6 +276,7 @@ namespace ZenlaVio
                 try
                 {
                     guiDispatcher?.InvokeShutdown();
+                    guiDispatcher?.BeginInvoke(DispatcherPriority.Send, new Action(() => { }));   // Wakes a Run() that waits for work (Mono), so it sees the shutdown
                     staThread.Join(1500);   // Dispatcher.Run() must be stopped before closing
                 }
                 catch (Exception e)
@@ -321,18 +331,16 @@ namespace ZenlaVio
             }
 
             isScanning = true;
+            // Set before the scan starts: its completion reads them, and may come first
+            imageType = type;
+            saveFileName = outputFileName;
             ReturnCode retCode;
             if (ScannerId.IsA6SDK(currentScanner))
                 retCode = A6StartScan(dpi);
             else
                 retCode = TwainStartScan(dpi);
 
-            if (retCode == ReturnCode.Success)
-            {
-                imageType = type;
-                saveFileName = outputFileName;
-            }
-            else
+            if (retCode != ReturnCode.Success)
             {
                 isScanning = false;
             }

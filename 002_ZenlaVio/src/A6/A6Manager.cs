@@ -357,12 +357,27 @@ namespace ZenlaVio.A6
 
         #region Button Worker
 
+        /// <summary>
+        /// Starts polling the buttons, unless a worker already polls.
+        /// </summary>
         public static void StartButtonWorker()
         {
+            if (buttonWorker != null)
+                return;
+            buttonWorker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            buttonWorker.DoWork += ButtonWorker_DoWork;
+            buttonWorker.ProgressChanged += ButtonWorker_ProgressChanged;
+            buttonWorker.RunWorkerCompleted += ButtonWorker_RunWorkerCompleted;
+            buttonWorker.RunWorkerAsync();
         }
 
+        /// <summary>
+        /// Cancels the polling worker and clears it, so no press is raised after this call.
+        /// </summary>
         public static void StopButtonWorker()
         {
+            buttonWorker?.CancelAsync();
+            buttonWorker = null;
         }
 
         /// <summary>
