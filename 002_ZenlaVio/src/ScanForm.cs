@@ -1,6 +1,7 @@
 /*
  * The dialog of StartScanBlocking: it runs one scan of the opened model as StartScan does, puts
- * the outcome in CompletedArgs and closes itself. twain is null for the A6 SDK models.
+ * the outcome in CompletedArgs and closes itself. twain is null for the A6 SDK models. The scan
+ * runs and finishes on the worker thread, which hands the outcome to the dialog by BeginInvoke.
  */
 using System;
 using System.Collections.Generic;
@@ -55,10 +56,9 @@ namespace ZenlaVio
 
                 // Stop button monitor thread to avoid sdk confliction
                 A6Manager.StopButtonWorker();
-                worker.DoWork += (sender, e) => e.Result = ScanControl.A6Scan(scannerType, dpi);
-                worker.RunWorkerCompleted += (sender, e) =>
+                worker.DoWork += (sender, e) =>
                 {
-                    var args = ScanControl.A6ScanCompleted(scannerType, e.Result as A6ScanResult, imageType, saveFileName);
+                    var args = ScanControl.A6ScanCompleted(scannerType, ScanControl.A6Scan(scannerType, dpi), imageType, saveFileName);
                     AutoCropNet.FreeAll();
                     A6Manager.StartButtonWorker();
                     Finish(args);
@@ -75,10 +75,9 @@ namespace ZenlaVio
 
                 twain.TransferImage += Twain_TransferImage;
                 twain.ScanningComplete += Twain_ScanningComplete;
-                worker.DoWork += (sender, e) => e.Result = ScanControl.TwainScan(twain, scannerType, dpi);
-                worker.RunWorkerCompleted += (sender, e) =>
+                worker.DoWork += (sender, e) =>
                 {
-                    var result = (ReturnCode)e.Result;
+                    var result = ScanControl.TwainScan(twain, scannerType, dpi);
                     if (result != ReturnCode.Success)
                     {
                         twain.TransferImage -= Twain_TransferImage;

@@ -149,7 +149,7 @@ namespace ZenlaVio.Tests
                 var staThread = (Thread)typeof(ScanControl).GetField("staThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
                 Assert.True(staThread.IsAlive);
                 control.Close();
-                Assert.True(!staThread.IsAlive || staThread.IsBackground);
+                Assert.False(staThread.IsAlive);
                 Assert.Equal(ScannerType.None, control.GetOpenedScanner());
                 Assert.Equal(ReturnCode.Uninitalized, control.StartScan(300, ImageType.PNG, ""));
             }
