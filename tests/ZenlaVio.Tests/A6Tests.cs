@@ -63,7 +63,7 @@ namespace ZenlaVio.Tests
             using (var bench = ReadyBench())
             {
                 var control = Opened(ScannerType.SollaNo_A6_73F);
-                string path = bench.Path_("out/card.png");
+                string path = bench.PathOf("out/card.png");
                 var result = Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, path));
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(new[] { path }, result.FileName);
@@ -100,7 +100,7 @@ namespace ZenlaVio.Tests
                 Assert.Equal(ReturnCode.InvalidParameter, control.StartScan(300, ImageType.PNG, "card.png"));
                 bench.Without("calibrated");
                 Assert.Equal(ReturnCode.NeedCalibrate, control.StartScan(300, ImageType.PNG, ""));
-                File.Delete(bench.Path_("feeder/card.bmp"));
+                File.Delete(bench.PathOf("feeder/card.bmp"));
                 Assert.Equal(ReturnCode.NoPaper, control.StartScan(300, ImageType.PNG, ""));
                 control.Close();
             }
@@ -139,7 +139,7 @@ namespace ZenlaVio.Tests
             using (var bench = ReadyBench(Bench.A673C))
             {
                 var control = Opened(ScannerType.SollaNo_A6_73C);
-                string path = bench.Path_("card.bmp");
+                string path = bench.PathOf("card.bmp");
                 var result = Bench.Wait(control, () => control.StartScan(300, ImageType.BMP, path));
                 Assert.Equal(new[] { path }, result.FileName);
                 Assert.Equal(new Size(120, 80), Bench.SizeOf(path));

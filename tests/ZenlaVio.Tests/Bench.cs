@@ -27,17 +27,17 @@ namespace ZenlaVio.Tests
             Environment.SetEnvironmentVariable("SCANNER_BENCH", Dir);
         }
 
-        public string Path_(string name) => Path.Combine(Dir, name);
+        public string PathOf(string name) => Path.Combine(Dir, name);
 
         public Bench With(string name, string content = "")
         {
-            File.WriteAllText(Path_(name), content);
+            File.WriteAllText(PathOf(name), content);
             return this;
         }
 
         public Bench Without(string name)
         {
-            File.Delete(Path_(name));
+            File.Delete(PathOf(name));
             return this;
         }
 

@@ -14,7 +14,7 @@ namespace ZenlaVio.Tests
             {
                 var control = new ScanControl();
                 Assert.Equal(ReturnCode.Success, control.Open(ScannerType.SollaNo_A6_73C));
-                string path = bench.Path_("out/card.png");
+                string path = bench.PathOf("out/card.png");
                 var result = control.StartScanBlocking(300, ImageType.PNG, path);
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(new[] { path }, result.FileName);
@@ -34,9 +34,9 @@ namespace ZenlaVio.Tests
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(2, result.ImageData.Length);
 
-                result = control.StartScanBlocking(300, ImageType.PNG, bench.Path_("pages/scan.png"));
+                result = control.StartScanBlocking(300, ImageType.PNG, bench.PathOf("pages/scan.png"));
                 Assert.Equal(2, result.FileName.Length);
-                Assert.All(result.FileName, f => Assert.Equal(bench.Path_("pages"), Path.GetDirectoryName(f)));
+                Assert.All(result.FileName, f => Assert.Equal(bench.PathOf("pages"), Path.GetDirectoryName(f)));
                 control.Close();
             }
         }
@@ -51,7 +51,7 @@ namespace ZenlaVio.Tests
                 Assert.Equal(ReturnCode.InvalidParameter, control.StartScanBlocking(1200, ImageType.PNG, "").Result);
                 Assert.Equal(ReturnCode.NeedCalibrate, control.StartScanBlocking(300, ImageType.PNG, "").Result);
                 bench.With("calibrated");
-                File.Delete(bench.Path_("feeder/card.bmp"));
+                File.Delete(bench.PathOf("feeder/card.bmp"));
                 Assert.Equal(ReturnCode.NoPaper, control.StartScanBlocking(300, ImageType.PNG, "").Result);
                 control.Close();
             }

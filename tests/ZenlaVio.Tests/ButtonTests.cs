@@ -14,7 +14,7 @@ namespace ZenlaVio.Tests
             foreach (var id in ids)
             {
                 bench.With("button", id.ToString());
-                for (int i = 0; i < 50 && System.IO.File.Exists(bench.Path_("button")); i++) Thread.Sleep(50);
+                for (int i = 0; i < 50 && System.IO.File.Exists(bench.PathOf("button")); i++) Thread.Sleep(50);
                 Thread.Sleep(400);
             }
             return pressed;

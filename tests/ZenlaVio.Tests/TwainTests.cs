@@ -54,7 +54,7 @@ namespace ZenlaVio.Tests
             {
                 var control = new ScanControl();
                 Assert.Equal(ReturnCode.Success, control.Open(ScannerType.SollaNo_A8));
-                string path = bench.Path_("out/card.png");
+                string path = bench.PathOf("out/card.png");
                 var result = Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, path));
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(new[] { path }, result.FileName);
@@ -73,10 +73,10 @@ namespace ZenlaVio.Tests
             {
                 var control = new ScanControl();
                 Assert.Equal(ReturnCode.Success, control.Open(ScannerType.Avision_AD215));
-                var result = Bench.Wait(control, () => control.StartScan(300, ImageType.JPG, bench.Path_("pages/scan.jpg")));
+                var result = Bench.Wait(control, () => control.StartScan(300, ImageType.JPG, bench.PathOf("pages/scan.jpg")));
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(3, result.FileName.Length);
-                Assert.All(result.FileName, f => Assert.Equal(bench.Path_("pages"), Path.GetDirectoryName(f)));
+                Assert.All(result.FileName, f => Assert.Equal(bench.PathOf("pages"), Path.GetDirectoryName(f)));
                 Assert.Equal(new[] { 50, 60, 70 }, result.FileName.Select(f => Bench.SizeOf(f).Width));
 
                 result = Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, ""));
@@ -116,7 +116,7 @@ namespace ZenlaVio.Tests
                 Assert.Equal(ReturnCode.Success, control.Calibrate());
                 Assert.Equal(ReturnCode.Success, control.IsCalibrateNeeded());
 
-                string path = bench.Path_("card.bmp");
+                string path = bench.PathOf("card.bmp");
                 var result = Bench.Wait(control, () => control.StartScan(300, ImageType.BMP, path));
                 Assert.Equal(new[] { path }, result.FileName);
                 Assert.Equal(new Size(80, 50), Bench.SizeOf(path));
