@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -65,6 +66,8 @@ namespace ZenlaVio.Tests
             {
                 Assert.Equal(ReturnCode.Success, start());
                 Assert.True(done.Task.Wait(60000), "no ScanCompleted");
+                // The control counts as scanning until its handlers have returned
+                for (int i = 0; i < 100 && control.IsCalibrateNeeded() == ReturnCode.Busy; i++) Thread.Sleep(20);
                 return done.Task.Result;
             }
             finally
