@@ -42,15 +42,17 @@ namespace ZenlaVio.Tests
             return this;
         }
 
-        // A light card of the given size in the feeder
+        // A light card of the given size in the feeder, on a dark margin that AutoCrop cuts away
         public Bench Card(string name, int width, int height)
         {
-            using (var bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb))
+            const int margin = 6;
+            using (var bmp = new Bitmap(width + 2 * margin, height + 2 * margin, PixelFormat.Format24bppRgb))
             {
                 using (var g = Graphics.FromImage(bmp))
                 {
-                    g.Clear(Color.FromArgb(230, 220, 200));
-                    g.FillRectangle(Brushes.DarkBlue, width / 4, height / 4, width / 2, height / 2);
+                    g.Clear(Color.FromArgb(20, 20, 20));
+                    g.FillRectangle(new SolidBrush(Color.FromArgb(230, 220, 200)), margin, margin, width, height);
+                    g.FillRectangle(Brushes.DarkBlue, margin + width / 4, margin + height / 4, width / 2, height / 2);
                 }
                 bmp.Save(Path.Combine(Dir, "feeder", name + ".bmp"), ImageFormat.Bmp);
             }

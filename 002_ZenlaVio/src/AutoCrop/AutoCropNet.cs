@@ -23,27 +23,24 @@ namespace ZenlaVio.AutoCrop
 
             int width = source.Width, height = source.Height;
             int left = width, top = height, right = -1, bottom = -1;
-            using (var rgb = source.Clone(new Rectangle(0, 0, width, height), PixelFormat.Format24bppRgb))
+            var data = source.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+            var line = new byte[width * 3];
+            for (int y = 0; y < height; y++)
             {
-                var data = rgb.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, rgb.PixelFormat);
-                var line = new byte[width * 3];
-                for (int y = 0; y < height; y++)
+                Marshal.Copy(data.Scan0 + y * data.Stride, line, 0, line.Length);
+                for (int x = 0; x < width; x++)
                 {
-                    Marshal.Copy(data.Scan0 + y * data.Stride, line, 0, line.Length);
-                    for (int x = 0; x < width; x++)
+                    int i = x * 3;
+                    if (line[i] > BACKGROUND_LEVEL || line[i + 1] > BACKGROUND_LEVEL || line[i + 2] > BACKGROUND_LEVEL)
                     {
-                        int i = x * 3;
-                        if (line[i] > BACKGROUND_LEVEL || line[i + 1] > BACKGROUND_LEVEL || line[i + 2] > BACKGROUND_LEVEL)
-                        {
-                            if (x < left) left = x;
-                            if (x > right) right = x;
-                            if (y < top) top = y;
-                            bottom = y;
-                        }
+                        if (x < left) left = x;
+                        if (x > right) right = x;
+                        if (y < top) top = y;
+                        bottom = y;
                     }
                 }
-                rgb.UnlockBits(data);
             }
+            source.UnlockBits(data);
 
             if (right < 0)
             {
