@@ -1,8 +1,8 @@
 /*
  * Stand-in for the TWAIN library that ScanControl uses, and for the TWAIN data sources of the
  * scanners. No TWAIN stack exists here: the data sources are the names in the bench's `sources`
- * file, and the paper is the bench's `feeder/` folder (see shared/STANDINS.md). Only the types and
- * members that ScanControl and MessageHandler use are written.
+ * file, and the paper is the bench's `feeder/` folder (see "The bench" in README.md). Only the
+ * types and members that ScanControl and MessageHandler use are written.
  */
 using System;
 using System.Drawing;

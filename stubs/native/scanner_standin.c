@@ -2,7 +2,7 @@
  * Stand-in for the scanners' native side: the A6 SDK (A6Native\Plsk_A6.dll and
  * WS600Native\Plsk_A6.dll), the S602 SDK (ScanAdvanced.dll) and the part of Windows' setupapi.dll
  * that Win32 calls. No scanner, driver or USB bus exists here: every call reads the bench folder
- * named by SCANNER_BENCH (see shared/STANDINS.md) and does the device's work on it.
+ * named by SCANNER_BENCH (see "The bench" in README.md) and does the device's work on it.
  * Built with: gcc -shared -fPIC -pthread -o libscanner_standin.so scanner_standin.c
  */
 #include <dirent.h>
