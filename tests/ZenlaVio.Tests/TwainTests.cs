@@ -128,6 +128,31 @@ namespace ZenlaVio.Tests
         }
 
         [Fact]
+        public void S602FlagsReplaceTheirBits()
+        {
+            var request = new S602.DeviceRequest { Lamp = 1 };
+            request.Lamp = 0;
+            Assert.Equal(0u, request.Lamp);
+
+            var flag = new S602.ScanFlag { BGR = 1, DuplexOutput = 3, MultiColorDropout = 5 };
+            flag.BGR = 0;
+            flag.DuplexOutput = 4;
+            flag.MultiColorDropout = 2;
+            Assert.Equal(new uint[] { 0, 4, 2 }, new[] { flag.BGR, flag.DuplexOutput, flag.MultiColorDropout });
+            flag.DuplexOutput = 8;
+            flag.MultiColorDropout = 0x1F;
+            Assert.Equal(new uint[] { 0, 0, 0 }, new[] { flag.NotifyPaperOut, flag.ScanIR, flag.AdfOverScan });
+
+            var image = new S602.ImageFlag { Side = 1 };
+            image.Side = 2;
+            Assert.Equal(2u, image.Side);
+
+            var setting = new S602.MultiStreamSettingFlag { Side = 3 };
+            setting.Side = 1;
+            Assert.Equal(1u, setting.Side);
+        }
+
+        [Fact]
         public void CalibrateRefusedOnPlainTwain()
         {
             using (TwainBench(Bench.AD215, "Avision AD215").Card("card", 90, 60))

@@ -1,6 +1,6 @@
 /*
  * Packs dropout options into one 32-bit word: a three-bit option, two single-bit flags and a
- * three-bit RGB field. Each one is read by masking and written by ORing.
+ * three-bit RGB field. Each one is read and written through its mask.
  */
 using System.Runtime.InteropServices;
 using System;
@@ -23,12 +23,12 @@ namespace ZenlaVio.S602
       {
          get
          {
-            // Bits 0–2 hold 0–7. The setter multiplies by 1, so a value of 8 sets dwApply.
+            // Bits 0–2 hold 0–7.
             return (bitvector1 & 0x07);
          }
          set
          {
-            bitvector1 = ((value * 0x01) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x07u) | ((value * 0x01) & 0x07));
          }
       }
 
@@ -40,7 +40,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x08) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x08u) | ((value * 0x08) & 0x08));
          }
       }
 
@@ -52,7 +52,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x10) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x10u) | ((value * 0x10) & 0x10));
          }
       }
 
@@ -65,7 +65,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x20) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0xE0u) | ((value * 0x20) & 0xE0));
          }
       }
 

@@ -1,6 +1,6 @@
 /*
  * Packs three advanced scan options into one 32-bit word, using the same mask-and-divide getters
- * and OR-only setters as the other flag structs.
+ * and mask-and-replace setters as the other flag structs.
  */
 using System.Runtime.InteropServices;
 using System;
@@ -26,7 +26,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x01) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x01u) | ((value * 0x01) & 0x01));
          }
       }
 
@@ -39,8 +39,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            // A value of 16 becomes 0x20, which sets OverView rather than this field.
-            bitvector1 = ((value * 0x02) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x1Eu) | ((value * 0x02) & 0x1E));
          }
       }
 
@@ -52,7 +51,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x20) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x20u) | ((value * 0x20) & 0x20));
          }
       }
 

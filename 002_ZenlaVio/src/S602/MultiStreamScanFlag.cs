@@ -1,7 +1,8 @@
 /*
  * Packs per-scan options into one 32-bit word that marshals like a plain unsigned integer. Bits
  * 0–14 are single on/off flags, MaterialType takes bits 15–17 and ScanIR takes bit 18. Each getter
- * masks its field and divides by the field's lowest bit, and each setter multiplies and ORs.
+ * masks its field and divides by the field's lowest bit, and each setter multiplies and replaces
+ * the field.
  */
 using System.Runtime.InteropServices;
 using System;
@@ -14,8 +15,7 @@ namespace ZenlaVio.S602
       #region Field
 
       /// <summary>
-      /// The whole option word. The properties only read and add bits, so clearing any flag means
-      /// assigning this field.
+      /// The whole option word.
       /// </summary>
       public UInt32 bitvector1;
 
@@ -31,9 +31,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            // Every setter ORs, so assigning 0 never clears a flag. A value of 2 here lands on the
-            // EjectPaper bit.
-            bitvector1 = ((value * 0x01) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x01u) | ((value * 0x01) & 0x01));
          }
       }
 
@@ -45,7 +43,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x02) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x02u) | ((value * 0x02) & 0x02));
          }
       }
 
@@ -60,7 +58,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x04) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x04u) | ((value * 0x04) & 0x04));
          }
       }
 
@@ -72,7 +70,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x08) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x08u) | ((value * 0x08) & 0x08));
          }
       }
 
@@ -84,7 +82,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x10) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x10u) | ((value * 0x10) & 0x10));
          }
       }
 
@@ -96,7 +94,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x20) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x20u) | ((value * 0x20) & 0x20));
          }
       }
 
@@ -108,7 +106,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x40) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x40u) | ((value * 0x40) & 0x40));
          }
       }
 
@@ -120,7 +118,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x80) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x80u) | ((value * 0x80) & 0x80));
          }
       }
 
@@ -132,7 +130,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x100) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x100u) | ((value * 0x100) & 0x100));
          }
       }
 
@@ -144,7 +142,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x200) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x200u) | ((value * 0x200) & 0x200));
          }
       }
 
@@ -157,7 +155,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x400) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x400u) | ((value * 0x400) & 0x400));
          }
       }
 
@@ -170,7 +168,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x800) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x800u) | ((value * 0x800) & 0x800));
          }
       }
 
@@ -182,7 +180,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x1000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x1000u) | ((value * 0x1000) & 0x1000));
          }
       }
 
@@ -194,7 +192,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x2000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x2000u) | ((value * 0x2000) & 0x2000));
          }
       }
 
@@ -206,7 +204,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x4000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x4000u) | ((value * 0x4000) & 0x4000));
          }
       }
 
@@ -219,8 +217,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            // A value of 8 or more spills upward: 8 × 0x8000 = 0x40000, which sets ScanIR.
-            bitvector1 = ((value * 0x8000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x38000u) | ((value * 0x8000) & 0x38000));
          }
       }
 
@@ -233,7 +230,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x40000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x40000u) | ((value * 0x40000) & 0x40000));
          }
       }
 

@@ -1,7 +1,7 @@
 /*
  * Packs image and feed settings into one 32-bit word, laid out like a plain unsigned integer when
  * marshalled to native code. Each getter masks its bit field and divides by the field's lowest
- * bit. Each setter multiplies the value up to that bit and ORs it in.
+ * bit. Each setter multiplies the value up to that bit and replaces the field's bits with it.
  */
 using System.Runtime.InteropServices;
 using System;
@@ -14,8 +14,7 @@ namespace ZenlaVio.S602
       #region Field
 
       /// <summary>
-      /// Holds every flag, and the properties are views over it. Assigning this field directly is
-      /// the only way shown to clear bits.
+      /// Holds every flag, and the properties are views over it.
       /// </summary>
       public UInt32 bitvector1;
 
@@ -31,9 +30,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            // Setters only OR bits in, so writing 0 leaves a set flag set. A value wider than its
-            // field spills into the next one: BGR = 2 sets the BottomUp bit.
-            bitvector1 = ((value * 0x01) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x01u) | ((value * 0x01) & 0x01));
          }
       }
 
@@ -45,7 +42,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x02) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x02u) | ((value * 0x02) & 0x02));
          }
       }
 
@@ -57,7 +54,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x04) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x04u) | ((value * 0x04) & 0x04));
          }
       }
 
@@ -69,7 +66,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x08) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x08u) | ((value * 0x08) & 0x08));
          }
       }
 
@@ -77,13 +74,12 @@ namespace ZenlaVio.S602
       {
          get
          {
-            // Two-bit field in bits 4–5, so it holds values 0–3. A value of 4 becomes 0x40 and
-            // sets UserBackground instead.
+            // Two-bit field in bits 4–5, so it holds values 0–3.
             return ((bitvector1 & 0x30) / 0x10);
          }
          set
          {
-            bitvector1 = ((value * 0x10) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x30u) | ((value * 0x10) & 0x30));
          }
       }
 
@@ -95,7 +91,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x40) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x40u) | ((value * 0x40) & 0x40));
          }
       }
 
@@ -107,7 +103,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x80) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x80u) | ((value * 0x80) & 0x80));
          }
       }
 
@@ -119,7 +115,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x100) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x100u) | ((value * 0x100) & 0x100));
          }
       }
 
@@ -132,7 +128,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x200) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0xE00u) | ((value * 0x200) & 0xE00));
          }
       }
 
@@ -146,7 +142,7 @@ namespace ZenlaVio.S602
          }
          set
          {
-            bitvector1 = ((value * 0x1000) | bitvector1);
+            bitvector1 = ((bitvector1 & ~0x7000u) | ((value * 0x1000) & 0x7000));
          }
       }
 
