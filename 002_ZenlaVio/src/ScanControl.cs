@@ -351,10 +351,7 @@ namespace ZenlaVio
         // Run ScanForm for blocking scan
         public ScanCompletedEventArgs StartScanBlocking(int dpi, ImageType type, string outputFileName)
         {
-            imageType = type;
-            saveFileName = outputFileName;
-
-            Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, string.Format("StartScanBlocking() dpi={0}, type={1}", dpi, imageType));
+            Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, string.Format("StartScanBlocking() dpi={0}, type={1}", dpi, type));
             ScanCompletedEventArgs ret = new ScanCompletedEventArgs();
 
             // Check if opened
@@ -370,6 +367,8 @@ namespace ZenlaVio
                 ret.Result = ReturnCode.Busy;
                 return ret;
             }
+            imageType = type;
+            saveFileName = outputFileName;
 
             // Check if any scanner opened
             if (currentScanner == ScannerType.None)
@@ -626,6 +625,11 @@ namespace ZenlaVio
             var ret = (ReturnCode)e.Result;
             if (ret != ReturnCode.Success)
             {
+                if (twain != null)
+                {
+                    twain.TransferImage -= Twain_TransferImage;
+                    twain.ScanningComplete -= Twain_ScanningComplete;
+                }
                 ScanCompleted?.Invoke(this, new ScanCompletedEventArgs
                 {
                     FileName = null,
@@ -850,7 +854,7 @@ namespace ZenlaVio
             else
             {
                 // TWAIN doesn't support calibrate with out scanning, but S602 and A6 do
-                return ReturnCode.ScannerNotFound;
+                return ReturnCode.InvalidParameter;
             }
         }
 

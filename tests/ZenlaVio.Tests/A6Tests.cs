@@ -64,7 +64,13 @@ namespace ZenlaVio.Tests
             {
                 var control = Opened(ScannerType.SollaNo_A6_73F);
                 string path = bench.PathOf("out/card.png");
-                var result = Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, path));
+                var result = Bench.Wait(control, () =>
+                {
+                    var started = control.StartScan(300, ImageType.PNG, path);
+                    // A blocking scan asked for meanwhile is refused and leaves the running scan's output alone
+                    Assert.Equal(ReturnCode.Busy, control.StartScanBlocking(300, ImageType.JPG, bench.PathOf("other/card.jpg")).Result);
+                    return started;
+                });
                 Assert.Equal(ReturnCode.Success, result.Result);
                 Assert.Equal(new[] { path }, result.FileName);
                 Assert.Null(result.ImageData);

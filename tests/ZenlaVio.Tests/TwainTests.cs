@@ -79,6 +79,10 @@ namespace ZenlaVio.Tests
                 Assert.All(result.FileName, f => Assert.Equal(bench.PathOf("pages"), Path.GetDirectoryName(f)));
                 Assert.Equal(new[] { 50, 60, 70 }, result.FileName.Select(f => Bench.SizeOf(f).Width));
 
+                // A scan that fails on a sheet the device cannot read leaves no handlers behind
+                bench.With("feeder/0.bmp", "not a picture");
+                Assert.Equal(ReturnCode.OtherError, Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, "")).Result);
+                bench.Without("feeder/0.bmp");
                 result = Bench.Wait(control, () => control.StartScan(300, ImageType.PNG, ""));
                 Assert.Null(result.FileName);
                 Assert.Equal(3, result.ImageData.Length);
@@ -159,7 +163,7 @@ namespace ZenlaVio.Tests
             {
                 var control = new ScanControl();
                 Assert.Equal(ReturnCode.Success, control.Open(ScannerType.Avision_AD215));
-                Assert.Equal(ReturnCode.ScannerNotFound, control.Calibrate());
+                Assert.Equal(ReturnCode.InvalidParameter, control.Calibrate());
                 control.Close();
             }
         }
