@@ -242,15 +242,15 @@ namespace ZenlaVio.A6
         }
 
         /// <summary>
-        /// Leaves result null on every failure path. On success, result is the same Bitmap object
-        /// that tempImage holds.
+        /// Leaves result null on every failure path. On success, result is the Bitmap that
+        /// tempImage held, handed to the caller: tempImage is cleared so the next scan leaves it be.
         /// </summary>
         public static ReturnCode Scan(bool useWS600, ushort dpi, out Bitmap result)
         {
-            isWorking = true;
             result = null;
             if (dpi < MIN_DPI)
                 return ReturnCode.InvalidParameter;
+            isWorking = true;
             // Reset so the callback starts writing at the beginning of the new buffer.
             blockCount = 0;
 
@@ -290,6 +290,7 @@ namespace ZenlaVio.A6
                 if (ret > 0)
                 {
                     result = tempImage;
+                    tempImage = null;
                     return ReturnCode.Success;
                 }
 
@@ -308,8 +309,8 @@ namespace ZenlaVio.A6
             }
             finally
             {
-                // Drops the large buffer on every exit path, while tempImage keeps the built
-                // picture.
+                // Drops the large buffer on every exit path, while result (tempImage after a
+                // failure) keeps the built picture.
                 tempArray = null;
                 isWorking = false;
             }

@@ -353,6 +353,7 @@ namespace ZenlaVio.S602
             _functionTable.DoCalibration = null;
             _functionTable.GetDeviceStatus = null;
             _functionTable.GetDeviceSerialNumber = null;
+            _functionTable.GetCalibrationInfo = null;
         }
 
         /// <summary>
@@ -436,6 +437,7 @@ namespace ZenlaVio.S602
 
                     process.Start();
                     process.WaitForExit();
+                    process.Dispose();
                 }
                 else
                 {
