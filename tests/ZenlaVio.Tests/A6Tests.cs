@@ -92,6 +92,11 @@ namespace ZenlaVio.Tests
                 {
                     Assert.Equal(new Size(120, 80), image.Size);
                 }
+                // A picture the SDK handed over stays whole through the next scan
+                var first = ScanControl.A6Scan(ScannerType.SollaNo_A6_73F, 300).Image;
+                ScanControl.A6Scan(ScannerType.SollaNo_A6_73F, 300).Image.Dispose();
+                Assert.Equal(new Size(1080, 1440), first.Size);
+                first.Dispose();
                 control.Close();
             }
         }
