@@ -3,7 +3,7 @@
 CONFIG = Debug
 STANDINS = out/standins
 TESTS_BIN = tests/ZenlaVio.Tests/bin/$(CONFIG)/net48
-CONSOLE_BIN = 001_ScanControlConsoleSample/bin/$(CONFIG)/net48
+CONSOLE_BIN = ScanControlConsoleSample/bin/$(CONFIG)/net48
 BENCH ?= $(CURDIR)/stubs/bench
 NUGET = $(shell dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')
 MONO_RUN = MONO_IOMAP=all xvfb-run -a -s "-screen 0 1024x768x24" mono
