@@ -1,821 +1,788 @@
-using System;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
-
+/*
+ * Defines the managed shapes of a native scanner API: result codes, enums for sources, modes and
+ * paper, lamp and module states, structs laid out to match native memory, and delegate types for
+ * native function pointers and callbacks. S602Native imports a single export,
+ * SAA_GetFunctionTable, from four fixed install locations and returns it as a raw pointer.
+ * SCANAPI_FUNCTION_TABLE holds one delegate per native function, so such a table of pointers can
+ * be marshalled into callable members. Native code reports back through SAA_CALLBACK, PFNCK_EVENT
+ * and SCANAPI_FN_CALLBACK, passing IDs, codes and raw pointers.
+ */
 namespace ZenlaVio.S602
 {
-    [StructLayout(LayoutKind.Sequential)]
-    public struct DeviceRequest
+    using System;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Pack 1 drops the trailing padding after the ushort, so the struct is 6 bytes (4-byte enum
+    /// plus 2) rather than the 8 natural alignment would give, and arrays of it step by 6 bytes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack=1)]
+    public struct CalibrateCapability
     {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// 燈管狀態
-        /// </summary>
-        public UInt32 Lamp
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-
-        /// <summary>
-        /// 模式
-        /// </summary>
-        public UInt32 Module
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// 進紙匣狀態
-        /// </summary>
-        public UInt32 Paper
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
+        public SCANAPI_SOURCE source;
+        public ushort wFlag;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct ScanFlag
+    public struct CalibrateInfo
     {
-        public UInt32 bitvector1;
-
+        public uint dwCount;
         /// <summary>
-        /// BGR=1 / RGB=0
+        /// ByValArray with SizeConst 1 marshals exactly one CalibrateCapability inline after
+        /// dwCount, whatever count dwCount reports; entries past the first are not copied by the
+        /// marshaller.
         /// </summary>
-        public UInt32 BGR
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// SkipDefaultMap=1 / UseDefaultMap=0
-        /// </summary>
-        public UInt32 SkipDefaultMap
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// BottomUp=1 / TopDown=0
-        /// </summary>
-        public UInt32 BottomUp
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
-        /// <summary>
-        /// LSBAligned=1 / MSBAligned=0
-        /// </summary>
-        public UInt32 LSBAligned
-        {
-            get { return (bitvector1 & 0x00000008) >> 3; }
-            set { bitvector1 = (bitvector1 & ~0x00000008u) | ((value << 3) & 0x00000008); }
-        }
-        /// <summary>
-        /// EjectPaper=1 / NoEjectPaper=0
-        /// </summary>
-        public UInt32 EjectPaper
-        {
-            get { return (bitvector1 & 0x00000010) >> 4; }
-            set { bitvector1 = (bitvector1 & ~0x00000010u) | ((value << 4) & 0x00000010); }
-        }
-        /// <summary>
-        /// EjectAllPaper=1 / EjectAfterScanOneCount=0
-        /// </summary>
-        public UInt32 EjectAllPaper
-        {
-            get { return (bitvector1 & 0x00000020) >> 5; }
-            set { bitvector1 = (bitvector1 & ~0x00000020u) | ((value << 5) & 0x00000020); }
-        }
-        /// <summary>
-        /// ReturnModule=1 / NoReturnModule=0
-        /// </summary>
-        public UInt32 ReturnModule
-        {
-            get { return (bitvector1 & 0x00000040) >> 6; }
-            set { bitvector1 = (bitvector1 & ~0x00000040u) | ((value << 6) & 0x00000040); }
-        }
-        /// <summary>
-        /// ContinuousScan=1 / StopButtonScan=0
-        /// </summary>
-        public UInt32 ContinuousScan
-        {
-            get { return (bitvector1 & 0x00000080) >> 7; }
-            set { bitvector1 = (bitvector1 & ~0x00000080u) | ((value << 7) & 0x00000080); }
-        }
-        /// <summary>
-        /// BackwardScan=1 / ForwardScan=0
-        /// </summary>
-        public UInt32 BackwardScan
-        {
-            get { return (bitvector1 & 0x00000100) >> 8; }
-            set { bitvector1 = (bitvector1 & ~0x00000100u) | ((value << 8) & 0x00000100); }
-        }
-        /// <summary>
-        /// CheckCalibration=1 / NoCheckCalibration=0
-        /// </summary>
-        public UInt32 CheckCalibration
-        {
-            get { return (bitvector1 & 0x00000200) >> 9; }
-            set { bitvector1 = (bitvector1 & ~0x00000200u) | ((value << 9) & 0x00000200); }
-        }
-        /// <summary>
-        /// NoAverage=1 / UseAverage=0
-        /// </summary>
-        public UInt32 NoAverage
-        {
-            get { return (bitvector1 & 0x00000400) >> 10; }
-            set { bitvector1 = (bitvector1 & ~0x00000400u) | ((value << 10) & 0x00000400); }
-        }
-        /// <summary>
-        /// Mirror=1 / Normal=0
-        /// </summary>
-        public UInt32 Mirror
-        {
-            get { return (bitvector1 & 0x00000800) >> 11; }
-            set { bitvector1 = (bitvector1 & ~0x00000800u) | ((value << 11) & 0x00000800); }
-        }
-        /// <summary>
-        /// ManualFeed=1 / AutoFeed=0
-        /// </summary>
-        public UInt32 ManualFeed
-        {
-            get { return (bitvector1 & 0x00001000) >> 12; }
-            set { bitvector1 = (bitvector1 & ~0x00001000u) | ((value << 12) & 0x00001000); }
-        }
-        /// <summary>
-        /// Double size of image when duplex output.
-        /// </summary>
-        public UInt32 DuplexOutput
-        {
-            get { return (bitvector1 & 0x0000E000) >> 13; }
-            set { bitvector1 = (bitvector1 & ~0x0000E000u) | ((value << 13) & 0x0000E000); }
-        }
-        /// <summary>
-        /// NotifyPaperOut=1 / NotNotifyPaperOut=0
-        /// </summary>
-        public UInt32 NotifyPaperOut
-        {
-            get { return (bitvector1 & 0x00010000) >> 16; }
-            set { bitvector1 = (bitvector1 & ~0x00010000u) | ((value << 16) & 0x00010000); }
-        }
-        /// <summary>
-        /// Prefetch=1 / NoPrefetch=0
-        /// </summary>
-        public UInt32 Prefetch
-        {
-            get { return (bitvector1 & 0x00020000) >> 17; }
-            set { bitvector1 = (bitvector1 & ~0x00020000u) | ((value << 17) & 0x00020000); }
-        }
-        /// <summary>
-        /// Duplex output in same image.
-        /// </summary>
-        public UInt32 DuplexOutSame
-        {
-            get { return (bitvector1 & 0x00040000) >> 18; }
-            set { bitvector1 = (bitvector1 & ~0x00040000u) | ((value << 18) & 0x00040000); }
-        }
-        /// <summary>
-        /// DelayPrefetch=1 / NoDelayPrefetch=0
-        /// </summary>
-        public UInt32 DelayPrefetch
-        {
-            get { return (bitvector1 & 0x00080000) >> 19; }
-            set { bitvector1 = (bitvector1 & ~0x00080000u) | ((value << 19) & 0x00080000); }
-        }
-        /// <summary>
-        /// UserBackground=1 / WhiteBackground=0
-        /// </summary>
-        public UInt32 UserBackground
-        {
-            get { return (bitvector1 & 0x00100000) >> 20; }
-            set { bitvector1 = (bitvector1 & ~0x00100000u) | ((value << 20) & 0x00100000); }
-        }
-        /// <summary>
-        /// Eject paper direction. with EjectPaper and BackwardScan flag on.
-        /// EjectPaperDirection = 1 -> Forward eject paper
-        /// EjectPaperDirection = 0 -> Backward eject paper
-        /// </summary>
-        public UInt32 EjectPaperDirection
-        {
-            get { return (bitvector1 & 0x00200000) >> 21; }
-            set { bitvector1 = (bitvector1 & ~0x00200000u) | ((value << 21) & 0x00200000); }
-        }
-        /// <summary>
-        /// Display scan count.
-        /// </summary>
-        public UInt32 ScanCount
-        {
-            get { return (bitvector1 & 0x00400000) >> 22; }
-            set { bitvector1 = (bitvector1 & ~0x00400000u) | ((value << 22) & 0x00400000); }
-        }
-        /// <summary>
-        /// Enhance edge color
-        /// </summary>
-        public UInt32 EnhanceEdgeColor
-        {
-            get { return (bitvector1 & 0x00800000) >> 23; }
-            set { bitvector1 = (bitvector1 & ~0x00800000u) | ((value << 23) & 0x00800000); }
-        }
-        /// <summary>
-        /// Multi-feed detection.
-        /// </summary>
-        public UInt32 MultiFeed
-        {
-            get { return (bitvector1 & 0x01000000) >> 24; }
-            set { bitvector1 = (bitvector1 & ~0x01000000u) | ((value << 24) & 0x01000000); }
-        }
-        /// <summary>
-        /// Multi-color dropout mode.
-        /// </summary>
-        public UInt32 MultiColorDropout
-        {
-            get { return (bitvector1 & 0x0E000000) >> 25; }
-            set { bitvector1 = (bitvector1 & ~0x0E000000u) | ((value << 25) & 0x0E000000); }
-        }
-        /// <summary>
-        /// Scan IR channel.
-        /// </summary>
-        public UInt32 ScanIR
-        {
-            get { return (bitvector1 & 0x10000000) >> 28; }
-            set { bitvector1 = (bitvector1 & ~0x10000000u) | ((value << 28) & 0x10000000); }
-        }
-        /// <summary>
-        /// ShowOverScan = 1 / Normal = 0
-        /// </summary>
-        public UInt32 AdfOverScan
-        {
-            get { return (bitvector1 & 0x20000000) >> 29; }
-            set { bitvector1 = (bitvector1 & ~0x20000000u) | ((value << 29) & 0x20000000); }
-        }
-        /// <summary>
-        /// Material type. Normal(A4, Letter) or Special(Check, ID card)
-        /// </summary>
-        public UInt32 MaterialType
-        {
-            get { return (bitvector1 & 0xC0000000) >> 30; }
-            set { bitvector1 = (bitvector1 & ~0xC0000000u) | ((value << 30) & 0xC0000000); }
-        }
-    }
-
-    #region 保留
-
-    [StructLayout(LayoutKind.Sequential)]
-    public struct ScanAdvancedFlag
-    {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// Multi-exposure under infrared.
-        /// </summary>
-        public UInt32 MultiExposure
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// Frame-type of lens.
-        /// </summary>
-        public UInt32 FrameTypeOfLens
-        {
-            get { return (bitvector1 & 0x0000001E) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x0000001Eu) | ((value << 1) & 0x0000001E); }
-        }
-        /// <summary>
-        /// Over View mode.
-        /// </summary>
-        public UInt32 OverView
-        {
-            get { return (bitvector1 & 0x00000020) >> 5; }
-            set { bitvector1 = (bitvector1 & ~0x00000020u) | ((value << 5) & 0x00000020); }
-        }
-    }
-
-    #endregion
-
-    [StructLayout(LayoutKind.Sequential)]
-    public struct ImageFlag
-    {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// b00: Both
-        /// b01: Front
-        /// b10: Back
-        /// b11: reserved
-        /// </summary>
-        public UInt32 Side
-        {
-            get { return bitvector1 & 0x00000003; }
-            set { bitvector1 = (bitvector1 & ~0x00000003u) | (value & 0x00000003); }
-        }
-        /// <summary>
-        /// DWORD alignment
-        /// </summary>
-        public UInt32 DWordPad
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
-        /// <summary>
-        /// Apply shading makr
-        /// </summary>
-        public UInt32 ApplyShadingData
-        {
-            get { return (bitvector1 & 0x00000008) >> 3; }
-            set { bitvector1 = (bitvector1 & ~0x00000008u) | ((value << 3) & 0x00000008); }
-        }
-        /// <summary>
-        /// Graysale ScanIR
-        /// </summary>
-        public UInt32 ScanIR
-        {
-            get { return (bitvector1 & 0x00000010) >> 4; }
-            set { bitvector1 = (bitvector1 & ~0x00000010u) | ((value << 4) & 0x00000010); }
-        }
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst=1)]
+        public ZenlaVio.S602.CalibrateCapability[] CapsArray;
     }
 
     /// <summary>
-    /// get old driver capability, KYE OS only
+    /// Every field sits at offset 0, so the four names are aliases for one pointer: writing any of
+    /// them sets all four, and the struct is pointer-sized (4 bytes in a 32-bit process, 8 in a
+    /// 64-bit one).
     /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct OldDriverCapability   
+    [StructLayout(LayoutKind.Explicit)]
+    public struct CallbackDataUnion
     {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// The scanner is duplex or simplex.
-        /// </summary>
-        public UInt32 Duplex
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// Double size of image. (Sheetfed)
-        /// </summary>
-        public UInt32 DuplexOutputStyle
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// Double size of image at any scan sources. (Sheetfed)
-        /// </summary>
-        public UInt32 DuplexOutputCap
-        {
-            get { return (bitvector1 & 0x0000000C) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x0000000Cu) | ((value << 2) & 0x0000000C); }
-        }
-        /// <summary>
-        /// Limited Multi-stream scan. (Sheetfed, KYE OS)
-        /// </summary>
-        public UInt32 MultiPage
-        {
-            get { return (bitvector1 & 0x00000010) >> 4; }
-            set { bitvector1 = (bitvector1 & ~0x00000010u) | ((value << 4) & 0x00000010); }
-        }
+        [FieldOffset(0)]
+        public IntPtr pbMono;
+        [FieldOffset(0)]
+        public IntPtr pRGB;
+        [FieldOffset(0)]
+        public IntPtr pBGR;
+        [FieldOffset(0)]
+        public IntPtr pDuplex;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct HardwareCapability
+    /// <summary>
+    /// Backed by ushort so it takes 2 bytes inside SCANAPI_DEVICE_STATUS; members combine by
+    /// bitwise OR, e.g. Lamp | Paper is 5, and None (0) means no bit is set.
+    /// </summary>
+    [Flags]
+    public enum DeviceRequestFlag : ushort
     {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// The scanner is duplex or simplex.
-        /// </summary>
-        public UInt32 Duplex
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// Sheetfed needs manual feed.
-        /// </summary>
-        public UInt32 ManualFeed
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// Multi-stream scan. (Sheetfed)
-        /// </summary>
-        public UInt32 MultiStream
-        {
-            get { return (bitvector1 & 0x0000000C) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x0000000Cu) | ((value << 2) & 0x0000000C); }
-        }
-        /// <summary>
-        /// Mutli-map image of a stream. (Sheetfed)
-        /// </summary>
-        public UInt32 MultiStreamMultiMap
-        {
-            get { return (bitvector1 & 0x00000010) >> 4; }
-            set { bitvector1 = (bitvector1 & ~0x00000010u) | ((value << 4) & 0x00000010); }
-        }
-        /// <summary>
-        /// Brightness/Contrast corrections. (Sheetfed, Flatbed)
-        /// </summary>
-        public UInt32 BrightnessContrast
-        {
-            get { return (bitvector1 & 0x00000020) >> 5; }
-            set { bitvector1 = (bitvector1 & ~0x00000020u) | ((value << 5) & 0x00000020); }
-        }
-        /// <summary>
-        /// Independently control duplex output.
-        /// </summary>
-        public UInt32 DuplexMultiMode
-        {
-            get { return (bitvector1 & 0x00000040) >> 6; }
-            set { bitvector1 = (bitvector1 & ~0x00000040u) | ((value << 6) & 0x00000040); }
-        }
-        /// <summary>
-        /// Duplex image fully independent.
-        /// </summary>
-        public UInt32 DuplexMultiMap
-        {
-            get { return (bitvector1 & 0x00000080) >> 7; }
-            set { bitvector1 = (bitvector1 & ~0x00000080u) | ((value << 7) & 0x00000080); }
-        }
-        /// <summary>
-        /// Horizontal flip image.
-        /// </summary>
-        public UInt32 Mirror
-        {
-            get { return (bitvector1 & 0x00000100) >> 8; }
-            set { bitvector1 = (bitvector1 & ~0x00000100u) | ((value << 8) & 0x00000100); }
-        }
-        /// <summary>
-        /// Vertical flip image.
-        /// </summary>
-        public UInt32 FlipFlop
-        {
-            get { return (bitvector1 & 0x00000200) >> 9; }
-            set { bitvector1 = (bitvector1 & ~0x00000200u) | ((value << 9) & 0x00000200); }
-        }
-        /// <summary>
-        /// Filters. (Sheetfed)
-        /// </summary>
-        public UInt32 Filter
-        {
-            get { return (bitvector1 & 0x00000400) >> 10; }
-            set { bitvector1 = (bitvector1 & ~0x00000400u) | ((value << 10) & 0x00000400); }
-        }
-        /// <summary>
-        /// Error-Diffusion mode. (Flatbed)
-        /// </summary>
-        public UInt32 ErrorDiffusion
-        {
-            get { return (bitvector1 & 0x00000800) >> 11; }
-            set { bitvector1 = (bitvector1 & ~0x00000800u) | ((value << 11) & 0x00000800); }
-        }
-        /// <summary>
-        /// YCbCr image-format output. (Sheetfed, Flatbed)
-        /// </summary>
-        public UInt32 YCbCr
-        {
-            get { return (bitvector1 & 0x00001000) >> 12; }
-            set { bitvector1 = (bitvector1 & ~0x00001000u) | ((value << 12) & 0x00001000); }
-        }
-        /// <summary>
-        /// JPEG image-format output. (Sheetfed, Flatbed)
-        /// </summary>
-        public UInt32 Jpeg
-        {
-            get { return (bitvector1 & 0x00002000) >> 13; }
-            set { bitvector1 = (bitvector1 & ~0x00002000u) | ((value << 13) & 0x00002000); }
-        }
-        /// <summary>
-        /// 2-color image-format output.
-        /// </summary>
-        public UInt32 TwoColor
-        {
-            get { return (bitvector1 & 0x00004000) >> 14; }
-            set { bitvector1 = (bitvector1 & ~0x00004000u) | ((value << 14) & 0x00004000); }
-        }
-        /// <summary>
-        /// Word-aligned image.
-        /// </summary>
-        public UInt32 Padded
-        {
-            get { return (bitvector1 & 0x00008000) >> 15; }
-            set { bitvector1 = (bitvector1 & ~0x00008000u) | ((value << 15) & 0x00008000); }
-        }
-        /// <summary>
-        /// Limited Multi-stream scan. (Sheetfed, KYE OS)
-        /// </summary>
-        public UInt32 MultiPage
-        {
-            get { return (bitvector1 & 0x00010000) >> 16; }
-            set { bitvector1 = (bitvector1 & ~0x00010000u) | ((value << 16) & 0x00010000); }
-        }
-        /// <summary>
-        /// Double size of image. (Sheetfed)
-        /// </summary>
-        public UInt32 DuplexOutputStyle
-        {
-            get { return (bitvector1 & 0x00020000) >> 17; }
-            set { bitvector1 = (bitvector1 & ~0x00020000u) | ((value << 17) & 0x00020000); }
-        }
-        /// <summary>
-        /// Double size of image at any scan sources. (Sheetfed)
-        /// </summary>
-        public UInt32 DuplexOutputCap
-        {
-            get { return (bitvector1 & 0x000C0000) >> 18; }
-            set { bitvector1 = (bitvector1 & ~0x000C0000u) | ((value << 18) & 0x000C0000); }
-        }
+        Lamp = 1,
+        Module = 2,
+        None = 0,
+        Paper = 4
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct SoftwareCapability
+    public enum EJECT_PAPER_DIRECTION
     {
-        public uint bitvector1;
-
-        /// <summary>
-        /// Multi-stream scan. (Sheetfed)
-        /// </summary>
-        public UInt32 MultiStream
-        {
-            get { return bitvector1 & 0x00000003; }
-            set { bitvector1 = (bitvector1 & ~0x00000003u) | ((value << 0) & 0x00000003); }
-        }
-        /// <summary>
-        /// Multi-map image of a stream. (Sheetfed)
-        /// </summary>
-        public UInt32 MultiStreamMultiMap
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
-        /// <summary>
-        /// Brightness/Contrast corrections. (Sheetfed, Flatbed)
-        /// </summary>
-        public UInt32 BrightnessContrast
-        {
-            get { return (bitvector1 & 0x00000008) >> 3; }
-            set { bitvector1 = (bitvector1 & ~0x00000008u) | ((value << 3) & 0x00000008); }
-        }
-        /// <summary>
-        /// Independently control duplex output.
-        /// </summary>
-        public UInt32 DuplexMultiMode
-        {
-            get { return (bitvector1 & 0x00000010) >> 4; }
-            set { bitvector1 = (bitvector1 & ~0x00000010u) | ((value << 4) & 0x00000010); }
-        }
-        /// <summary>
-        /// duplex image fully independent.
-        /// </summary>
-        public UInt32 DuplexMultiMap
-        {
-            get { return (bitvector1 & 0x00000020) >> 5; }
-            set { bitvector1 = (bitvector1 & ~0x00000020u) | ((value << 5) & 0x00000020); }
-        }
-        /// <summary>
-        /// Horizontal flip image.
-        /// </summary>
-        public UInt32 Mirror
-        {
-            get { return (bitvector1 & 0x00000040) >> 6; }
-            set { bitvector1 = (bitvector1 & ~0x00000040u) | ((value << 6) & 0x00000040); }
-        }
-        /// <summary>
-        /// Vertical flip image.
-        /// </summary>
-        public UInt32 FlipFlop
-        {
-            get { return (bitvector1 & 0x00000080) >> 7; }
-            set { bitvector1 = (bitvector1 & ~0x00000080u) | ((value << 7) & 0x00000080); }
-        }
-        /// <summary>
-        /// Limited Multi-stream scan. (Sheetfed, KYE OS)
-        /// </summary>
-        public UInt32 MultiPage
-        {
-            get { return (bitvector1 & 0x00000100) >> 8; }
-            set { bitvector1 = (bitvector1 & ~0x00000100u) | ((value << 8) & 0x00000100); }
-        }
-        public UInt32 AutoCrop
-        {
-            get { return (bitvector1 & 0x00000200) >> 9; }
-            set { bitvector1 = (bitvector1 & ~0x00000200u) | ((value << 9) & 0x00000200); }
-        }
-        public UInt32 AutoDeskew
-        {
-            get { return (bitvector1 & 0x00000400) >> 10; }
-            set { bitvector1 = (bitvector1 & ~0x00000400u) | ((value << 10) & 0x00000400); }
-        }
-        public UInt32 MultiColorDropout
-        {
-            get { return (bitvector1 & 0x00000800) >> 11; }
-            set { bitvector1 = (bitvector1 & ~0x00000800u) | ((value << 11) & 0x00000800); }
-        }
+        DIRECTION_Backwarding = 2,
+        DIRECTION_Forwarding = 1
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct Filter
+    /// <summary>
+    /// Passed as the first argument of PFNCK_EVENT.
+    /// </summary>
+    public enum EVENT_ID
     {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// 銳化濾鏡
-        /// </summary>
-        public UInt32 Edge
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// 濾除雜訊
-        /// </summary>
-        public UInt32 Noise
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
+        EVENTID_Button = 2,
+        EVENTID_Calibration = 4,
+        EVENTID_CounterPropose = 3,
+        EVENTID_PlugAndPlay = 1
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct ColorModeCapability
+    public enum EVENT_RETID
     {
-        public UInt32 bitvector1;
-
-        /// <summary>
-        /// Bi-Level(Black/White)
-        /// </summary>
-        public UInt32 BW
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// Gray-Scale
-        /// </summary>
-        public UInt32 Gray
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// Color
-        /// </summary>
-        public UInt32 Color
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
+        EVENTRET_Continue = 2,
+        EVENTRET_Stop = 1
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public struct ScanCapabiliry
+    public enum LAMPTIME_TYPE
     {
-        public uint bitvector1;
+        SCANAPI_ENERGY_SAVE = 1,
+        SCANAPI_LAMP_OFF = 0
+    }
+
+    public enum ORIGIN_SET_METHOD
+    {
+        METHOD_Get = 0,
+        METHOD_SetPermanently = 1,
+        METHOD_SetTemporarily = 2
+    }
+
+    /// <summary>
+    /// When handed to native code this becomes a function pointer, so the delegate object must stay
+    /// referenced while the library may still call it; its EVENT_RETID result goes back to the
+    /// native caller.
+    /// </summary>
+    public delegate EVENT_RETID PFNCK_EVENT(EVENT_ID iEvent, int iParam, IntPtr pUserData);
+
+    /// <summary>
+    /// All four port views start at offset 0, so the union is as large as its largest member,
+    /// SCANAPI_PORT_SCSI with two ushorts (4 bytes); SCANAPI_PORT.type names which view holds the
+    /// data.
+    /// </summary>
+    [StructLayout(LayoutKind.Explicit)]
+    public struct PortTypeInfo
+    {
+        [FieldOffset(0)]
+        public ZenlaVio.S602.SCANAPI_PORT_PARALLEL port_parallel;
+        [FieldOffset(0)]
+        public ZenlaVio.S602.SCANAPI_PORT_USB port_usb;
+        [FieldOffset(0)]
+        public ZenlaVio.S602.SCANAPI_PORT_SCSI port_scsi;
+        [FieldOffset(0)]
+        public ZenlaVio.S602.SCANAPI_PORT_1394 port_1394;
+    }
+
+    /// <summary>
+    /// Each import below resolves only on first call, so a location without the library throws
+    /// DllNotFoundException only when that particular method is invoked.
+    /// </summary>
+    public static class S602Native
+    {
+        /// <summary>
+        /// Two install folders, each under both program-file roots: the 7P1 pair uses the sheet-fed
+        /// folder and the 7P3 pair the A6 folder.
+        /// </summary>
+        private const string DLL_PATH_7P1_X64 = @"C:\Program Files (x86)\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll";
+        private const string DLL_PATH_7P1_X86 = @"C:\Program Files\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll";
+        private const string DLL_PATH_7P3_X64 = @"C:\Program Files (x86)\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll";
+        private const string DLL_PATH_7P3_X86 = @"C:\Program Files\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll";
 
         /// <summary>
-        /// 不需要預覽
+        /// All four imports bind the same export through EntryPoint and differ only in which
+        /// library is loaded; the result is a raw pointer that the caller must convert.
         /// </summary>
-        public UInt32 NoPreview
-        {
-            get { return bitvector1 & 0x00000001; }
-            set { bitvector1 = (bitvector1 & ~0x00000001u) | (value & 0x00000001); }
-        }
-        /// <summary>
-        /// 反方向
-        /// </summary>
-        public UInt32 BackwardScan
-        {
-            get { return (bitvector1 & 0x00000002) >> 1; }   
-            set { bitvector1 = (bitvector1 & ~0x00000002u) | ((value << 1) & 0x00000002); }
-        }
-        /// <summary>
-        /// 支援連續掃描
-        /// </summary>
-        public UInt32 BatchScan
-        {
-            get { return (bitvector1 & 0x00000004) >> 2; }
-            set { bitvector1 = (bitvector1 & ~0x00000004u) | ((value << 2) & 0x00000004); }
-        }
-        /// <summary>
-        /// 去歪斜對齊方式
-        /// </summary>
-        public UInt32 PaperAlign
-        {
-            get { return (bitvector1 & 0x00000018) >> 3; }
-            set { bitvector1 = (bitvector1 & ~0x00000018u) | ((value << 3) & 0x00000018); }
-        }
-        public UInt32 SupportIR
-        {
-            get { return (bitvector1 & 0x00000020) >> 5; }
-            set { bitvector1 = (bitvector1 & ~0x00000020u) | ((value << 5) & 0x00000020); }
-        }
-        public UInt32 AdfOverScan
-        {
-            get { return (bitvector1 & 0x00000040) >> 6; }
-            set { bitvector1 = (bitvector1 & ~0x00000040u) | ((value << 6) & 0x00000040); }
-        }
-        public UInt32 DuplexButton
-        {
-            get { return (bitvector1 & 0x00000080) >> 7; }
-            set { bitvector1 = (bitvector1 & ~0x00000080u) | ((value << 7) & 0x00000080); }
-        }
-        public UInt32 SimplexButton
-        {
-            get { return (bitvector1 & 0x00000700) >> 8; }
-            set { bitvector1 = (bitvector1 & ~0x00000700u) | ((value << 8) & 0x00000700); }
-        }
-        public UInt32 BackwardEjectPaper
-        {
-            get { return (bitvector1 & 0x00000800) >> 11; }
-            set { bitvector1 = (bitvector1 & ~0x00000800u) | ((value << 11) & 0x00000800); }
-        }
-        public UInt32 ManualEjectPaper
-        {
-            get { return (bitvector1 & 0x00001000) >> 12; }
-            set { bitvector1 = (bitvector1 & ~0x00001000u) | ((value << 12) & 0x00001000); }
-        }
-        /// <summary>
-        /// 可調整紙張大小
-        /// </summary>
-        public UInt32 SetPaperSize
-        {
-            get { return (bitvector1 & 0x00002000) >> 13; }
-            set { bitvector1 = (bitvector1 & ~0x00002000u) | ((value << 13) & 0x00002000); }
-        }
-        public UInt32 ReadCounter
-        {
-            get { return (bitvector1 & 0x00004000) >> 14; }
-            set { bitvector1 = (bitvector1 & ~0x00004000u) | ((value << 14) & 0x00004000); }
-        }
-        /// <summary>
-        /// Display scan count
-        /// </summary>
-        public UInt32 ScanCount
-        {
-            get { return (bitvector1 & 0x00008000) >> 15; }
-            set { bitvector1 = (bitvector1 & ~0x00008000u) | ((value << 15) & 0x00008000); }
-        }
-        public UInt32 EnhanceEdgeColor
-        {
-            get { return (bitvector1 & 0x00010000) >> 16; }
-            set { bitvector1 = (bitvector1 & ~0x00010000u) | ((value << 16) & 0x00010000); }
-        }
-        public UInt32 MultiFeed
-        {
-            get { return (bitvector1 & 0x00020000) >> 17; }
-            set { bitvector1 = (bitvector1 & ~0x00020000u) | ((value << 17) & 0x00020000); }
-        }
-        /// <summary>
-        /// 多重去色
-        /// </summary>
-        public UInt32 MultiColorDropout
-        {
-            get { return (bitvector1 & 0x00040000) >> 18; }
-            set { bitvector1 = (bitvector1 & ~0x00040000u) | ((value << 18) & 0x00040000); }
-        }
-        /// <summary>
-        /// 下掃描設定支援
-        /// </summary>
-        public UInt32 SupportMultiSettingBottomUp
-        {
-            get { return (bitvector1 & 0x00080000) >> 19; }
-            set { bitvector1 = (bitvector1 & ~0x00080000u) | ((value << 19) & 0x00080000); }
-        }
-        /// <summary>
-        /// 支援長紙掃描
-        /// </summary>
-        public UInt32 LongPaper
-        {
-            get { return (bitvector1 & 0x00100000) >> 20; }
-            set { bitvector1 = (bitvector1 & ~0x00100000u) | ((value << 20) & 0x00100000); }
-        }
-        /// <summary>
-        /// 支援紙張感應器
-        /// </summary>
-        public UInt32 DetectPaperSensor
-        {
-            get { return (bitvector1 & 0x00200000) >> 21; }
-            set { bitvector1 = (bitvector1 & ~0x00200000u) | ((value << 21) & 0x00200000); }
-        }
-        public UInt32 AttachedSource
-        {
-            get { return (bitvector1 & 0x00400000) >> 22; }
-            set { bitvector1 = (bitvector1 & ~0x00400000u) | ((value << 22) & 0x00400000); }
-        }
-        public UInt32 MaterialType
-        {
-            get { return (bitvector1 & 0x0380_0000) >> 23; }
-            set { bitvector1 = (bitvector1 & ~0x0380_0000u) | ((value << 23) & 0x0380_0000); }
-        }
-        public UInt32 MultiExposure
-        {
-            get { return (bitvector1 & 0x0400_0000) >> 26; }
-            set { bitvector1 = (bitvector1 & ~0x0400_0000u) | ((value << 26) & 0x0400_0000); }
-        }
+        [DllImport(@"C:\Program Files (x86)\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        public static extern IntPtr SAA_GetFunctionTable_7P1_X64();
+        [DllImport(@"C:\Program Files\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        public static extern IntPtr SAA_GetFunctionTable_7P1_X86();
+        [DllImport(@"C:\Program Files (x86)\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        public static extern IntPtr SAA_GetFunctionTable_7P3_X64();
+        [DllImport(@"C:\Program Files\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        public static extern IntPtr SAA_GetFunctionTable_7P3_X86();
     }
+
+    /// <summary>
+    /// Delegate type carried by SAA_START_MULTI_STREAM_SCAN.pfnData; lParam and pUserData cross as
+    /// raw pointers, so the handler reads them itself according to id.
+    /// </summary>
+    public delegate SCANAPI_RET SAA_CALLBACK(SAA_CALLBACK_ID id, IntPtr lParam, IntPtr pUserData);
+
+    /// <summary>
+    /// Default sequential layout: three pointers then a uint, giving 16 bytes in a 32-bit process
+    /// and 32 in a 64-bit one, where 4 bytes of padding follow dwLines.
+    /// </summary>
+    public struct SAA_CALLBACK_DATA
+    {
+        public IntPtr pInfo;
+        public IntPtr pProperty;
+        public ZenlaVio.S602.CallbackDataUnion Union;
+        public uint dwLines;
+    }
+
+    /// <summary>
+    /// The IDs run from SCAN_IMAGE_INFO (100) to PAPER_OUT (112) with none skipped; the duplex IDs
+    /// 108 to 111 are interleaved with the simplex ones.
+    /// </summary>
+    public enum SAA_CALLBACK_ID
+    {
+        DATA = 104,
+        DUPLEX_DATA = 110,
+        DUPLEX_IMAGE_BEGIN = 108,
+        DUPLEX_IMAGE_END = 111,
+        DUPLEX_REQUEST_BUFFER = 109,
+        ERROR = 107,
+        GET_MAP = 106,
+        IMAGE_BEGIN = 102,
+        IMAGE_END = 105,
+        PAPER_OUT = 112,
+        REQUEST_BUFFER = 103,
+        SCAN = 101,
+        SCAN_IMAGE_INFO = 100
+    }
+
+    /// <summary>
+    /// pSourceCaps is five inline pointer-sized slots (SysUInt); five equals SCANAPI_SOURCE.COUNT,
+    /// the number of source values 0 to 4.
+    /// </summary>
+    public struct SAA_DEVICE_CAP
+    {
+        public IntPtr pOldCaps;
+        [MarshalAs(UnmanagedType.ByValArray, ArraySubType=UnmanagedType.SysUInt, SizeConst=5)]
+        public IntPtr[] pSourceCaps;
+    }
+
+    public struct SAA_MULTI_STREAM_LIMIT
+    {
+        public uint dwMaxDpi;
+        public ZenlaVio.S602.SCANAPI_MODE Mode;
+    }
+
+    /// <summary>
+    /// Argument of SFT_pfnSAAStartScan; only its flag word is declared.
+    /// </summary>
+    public struct SAA_MULTI_STREAM_SETTING
+    {
+        public ZenlaVio.S602.MultiStreamSettingFlag Flag;
+    }
+
+    public struct SAA_SOURCE_CAP
+    {
+        public ZenlaVio.S602.HardwareCapability HwCap;
+        public ZenlaVio.S602.SoftwareCapability SwCap;
+        public ZenlaVio.S602.Filter Filter;
+        public ZenlaVio.S602.SAA_MULTI_STREAM_LIMIT MultiStreamLimit;
+        public uint dwMaxPaperLength;
+    }
+
+    /// <summary>
+    /// pfnData crosses as a function pointer inside the struct, so the delegate must remain
+    /// referenced for as long as the scan can invoke it.
+    /// </summary>
+    public struct SAA_START_MULTI_STREAM_SCAN
+    {
+        public ZenlaVio.S602.MultiStreamScanFlag Flag;
+        public ZenlaVio.S602.SAA_CALLBACK pfnData;
+        public IntPtr pMap;
+        public double dbMultiFeedHeight;
+        public IntPtr pUserData;
+        public ushort ScanCount;
+        public ZenlaVio.S602.MultiStreamScanAdvancedFlag advance_flag;
+        public byte bMultiExposureTimes;
+        public byte bIndexOfFrame;
+    }
+
+    /// <summary>
+    /// Argument of SFT_pfnShowColorDropoutUI; only its flag word is declared.
+    /// </summary>
+    public struct SAADropoutUIInfo
+    {
+        public ZenlaVio.S602.DropoutUiFlag Flag;
+    }
+
+    public enum SCANAPI_ADF_ACTION
+    {
+        EJECT_ALL_PAPER = 2,
+        EJECT_CURRENT_PAPER = 1,
+        LOAD_PAPER = 0
+    }
+
+    /// <summary>
+    /// Passed as the code argument of SCANAPI_FN_CALLBACK.
+    /// </summary>
+    public enum SCANAPI_CALLBACK_CODE
+    {
+        CALIBRATING_BEGIN = 2,
+        CALIBRATING_END = 3,
+        EJECTING_PAPER = 5,
+        LOADING_PAPER = 4,
+        MODULE_BACKING_TO_HOME = 0,
+        WARMING_UP = 1
+    }
+
+    /// <summary>
+    /// ALL and GRAY share the value 0, so a 0 from native code cannot be told apart, and ToString
+    /// may print either name.
+    /// </summary>
+    public enum SCANAPI_CHANNEL
+    {
+        ALL = 0,
+        BLUE = 3,
+        GRAY = 0,
+        GREEN = 2,
+        RED = 1
+    }
+
+    public enum SCANAPI_COUNTER_ACTION
+    {
+        READ_CURRENT = 0,
+        READ_TOTAL = 1,
+        RESET = 2
+    }
+
+    /// <summary>
+    /// Passed by ref to SFT_pfnCounterControl, so the native side can write results back into the
+    /// same struct.
+    /// </summary>
+    public struct SCANAPI_COUNTER_CONTROL
+    {
+        public ZenlaVio.S602.SCANAPI_COUNTER_ACTION action;
+        public ZenlaVio.S602.SCANAPI_COUNTER_DATA data;
+    }
+
+    public struct SCANAPI_COUNTER_DATA
+    {
+        public ZenlaVio.S602.SCANAPI_COUNTER_TYPE type;
+        public uint dwTims;
+    }
+
+    /// <summary>
+    /// Four uints, 16 bytes, filled through the ref parameter of SFT_pfnGetCounterInfo.
+    /// </summary>
+    public struct SCANAPI_COUNTER_INFO
+    {
+        public uint dwSupportCap;
+        public uint dwProposeCounter_Scan;
+        public uint dwProposeCounter_Pad;
+        public uint dwProposeCounter_Roller;
+    }
+
+    /// <summary>
+    /// PAD and SCAN both equal 0, so only ROLLER (1) is distinguishable by value.
+    /// </summary>
+    public enum SCANAPI_COUNTER_TYPE
+    {
+        PAD = 0,
+        ROLLER = 1,
+        SCAN = 0
+    }
+
+    /// <summary>
+    /// pSourceCaps again holds five pointer-sized slots; the Bool-marshalled fields cross as 4-byte
+    /// Win32 BOOLs, so any nonzero native value reads as true.
+    /// </summary>
+    public struct SCANAPI_DEVICE_CAPABILITY
+    {
+        [MarshalAs(UnmanagedType.ByValArray, ArraySubType=UnmanagedType.SysUInt, SizeConst=5)]
+        public IntPtr[] pSourceCaps;
+        public uint dwLampOffTime;
+        public ZenlaVio.S602.SCANAPI_VERSION_INFO verFW;
+        public ZenlaVio.S602.SCANAPI_VERSION_INFO verDll;
+        public ZenlaVio.S602.SCANAPI_VERSION_INFO verDriver;
+        public ZenlaVio.S602.SCANAPI_PORT port;
+        public byte bButton;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool fIsCIS;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool fCheckCalibration;
+    }
+
+    /// <summary>
+    /// Pack 1 places lamp_status right after the 2-byte request flags at offset 2 instead of 4,
+    /// making the struct 22 bytes (2 + 5 × 4) where natural alignment would give 24.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack=1)]
+    public struct SCANAPI_DEVICE_STATUS
+    {
+        public ZenlaVio.S602.DeviceRequestFlag request;
+        public ZenlaVio.S602.SCANAPI_LAMP_STATUS lamp_status;
+        public uint dwTime2LampStable;
+        public uint dwStableTimeForLamp;
+        public ZenlaVio.S602.SCANAPI_MODULE_STATUS module_status;
+        public ZenlaVio.S602.SCANAPI_PAPER_STATUS paper_status;
+    }
+
+    /// <summary>
+    /// Four resolution values; SCANAPI_LENS_CAPABILITY holds one set for x and one for y.
+    /// </summary>
+    public struct SCANAPI_DPI_DEF
+    {
+        public uint dwMin;
+        public uint dwDef;
+        public uint dwMax;
+        public uint dwPhy;
+    }
+
+    public struct SCANAPI_EXT_CAP
+    {
+        public ZenlaVio.S602.OldDriverCapability Capability;
+    }
+
+    /// <summary>
+    /// Receives a SCANAPI_CALLBACK_CODE and a uint; like the other delegates it must stay
+    /// referenced while native code holds the pointer.
+    /// </summary>
+    public delegate SCANAPI_RET SCANAPI_FN_CALLBACK(SCANAPI_CALLBACK_CODE code, uint dwParam);
+
+    /// <summary>
+    /// Each field is a delegate, so marshalling the struct from native memory turns each
+    /// pointer-sized slot into a callable delegate in declared order; inserting, removing or
+    /// reordering a field shifts every later slot onto the wrong native function.
+    /// </summary>
+    public struct SCANAPI_FUNCTION_TABLE
+    {
+        public ZenlaVio.S602.SFT_pfnRegister Register;
+        public ZenlaVio.S602.SFT_pfnUnregister Unregister;
+        public ZenlaVio.S602.SFT_pfnLock Lock;
+        public ZenlaVio.S602.SFT_pfnGetDeviceCapability GetDeviceCapability;
+        public ZenlaVio.S602.SFT_pfnGetDeviceStatus GetDeviceStatus;
+        public ZenlaVio.S602.SFT_pfnGetImageLayout GetImageLayout;
+        public ZenlaVio.S602.SFT_pfnStartScan StartScan;
+        public ZenlaVio.S602.SFT_pfnRead Read;
+        public ZenlaVio.S602.SFT_pfnStopScan StopScan;
+        public ZenlaVio.S602.SFT_pfnGetButtonStatus GetButtonStatus;
+        public ZenlaVio.S602.SFT_pfnTestUnitReady TestUnitReady;
+        public ZenlaVio.S602.SFT_pfnPrecalibration PreCalibration;
+        public ZenlaVio.S602.SFT_pfnLedControl LedControl;
+        public ZenlaVio.S602.SFT_pfnAdfControl AdfControl;
+        public ZenlaVio.S602.SFT_pfnLampControl LampControl;
+        public ZenlaVio.S602.SFT_pfnMotorControl MotorControl;
+        public ZenlaVio.S602.SFT_pfnModuleControl ModuleControl;
+        public ZenlaVio.S602.SFT_pfnReadCalibration ReadCalibration;
+        public ZenlaVio.S602.SFT_pfnScannerOrigin ScannerOrigin;
+        public ZenlaVio.S602.SFT_pfnWarmUpTime WarmUpTime;
+        public ZenlaVio.S602.SFT_pfnLampOffTime LampOffTime;
+        public ZenlaVio.S602.SFT_pfnReadOneImageLine ReadOneImageLine;
+        public ZenlaVio.S602.SFT_pfnReset Reset;
+        public ZenlaVio.S602.SFT_pfnCISCalibration CisCalibration;
+        public ZenlaVio.S602.SFT_pfnDoCalibration DoCalibration;
+        public ZenlaVio.S602.SFT_pfnGetCalibrationInfo GetCalibrationInfo;
+        public ZenlaVio.S602.SFT_pfnGetRegistryPath GetRegistryPath;
+        public ZenlaVio.S602.SFT_pfnGetExtCapability GetExtCapability;
+        public ZenlaVio.S602.SFT_pfnSAAGetCaps SaaGetCaps;
+        public ZenlaVio.S602.SFT_pfnSAAStartScan SaaStartScan;
+        public ZenlaVio.S602.SFT_pfnScannerEventCallback ScannerEventCallback;
+        public ZenlaVio.S602.SFT_pfnUpgradeFirmware UpgradeFirmware;
+        public ZenlaVio.S602.SFT_pfnGetDeviceSerialNumber GetDeviceSerialNumber;
+        public ZenlaVio.S602.SFT_pfnReadDuplex ReadDuplex;
+        public ZenlaVio.S602.SFT_pfnGetNewExtCapability GetNewExtCapability;
+        public ZenlaVio.S602.SFT_pfnEjectPaperControl EjectPaperControl;
+        public ZenlaVio.S602.SFT_pfnSetPaperSize SetPaperSize;
+        public ZenlaVio.S602.SFT_pfnGetCounterInfo GetCounterInfo;
+        public ZenlaVio.S602.SFT_pfnCounterControl CounterControl;
+        public ZenlaVio.S602.SFT_pfnEndScan EndScan;
+        public ZenlaVio.S602.SFT_pfnCalibratInterval CalibratInterval;
+        public ZenlaVio.S602.SFT_pfnRegisterWia RegisterWia;
+        public ZenlaVio.S602.SFT_pfnUnregisterWia UnregisterWia;
+        public ZenlaVio.S602.SFT_pfnShowColorDropoutUI ShowColorDropoutUi;
+        /// <summary>
+        /// Last slot of the layout; any native entry beyond it is not read.
+        /// </summary>
+        public ZenlaVio.S602.SFT_pfnIsScaning IsScaning;
+    }
+
+    public enum SCANAPI_GRAY_CHANNEL
+    {
+        AllAndWhite = 2,
+        AllChannels = 1,
+        DefaultAlways = 0
+    }
+
+    /// <summary>
+    /// Five uints, 20 bytes, filled through the second ref parameter of SFT_pfnGetImageLayout.
+    /// </summary>
+    public struct SCANAPI_IMAGE_INFO
+    {
+        public uint dwPixel;
+        public uint dwByte;
+        public uint dwLine;
+        public uint dwOffsetX;
+        public uint dwOffsetY;
+    }
+
+    public struct SCANAPI_INPUT_SOURCE
+    {
+        public ZenlaVio.S602.SCANAPI_SOURCE source;
+        public uint dwLens;
+    }
+
+    public enum SCANAPI_LAMP_STATUS
+    {
+        GREEN_MODE = 2,
+        OFF = 0,
+        ON = 1
+    }
+
+    public enum SCANAPI_LED_STATUS
+    {
+        BLINK = 2,
+        OFF = 0,
+        ON = 1
+    }
+
+    public struct SCANAPI_LENS_CAPABILITY
+    {
+        public ZenlaVio.S602.SCANAPI_DPI_DEF xDpi;
+        public ZenlaVio.S602.SCANAPI_DPI_DEF yDpi;
+        public ZenlaVio.S602.SCANAPI_XY xyMinScanSize;
+        public ZenlaVio.S602.SCANAPI_XY xyMaxScanSize;
+        public uint dwLampStableTime;
+        public int lLeftAdjust;
+        public int lUpAdjust;
+        public double dbMaxPaperLength;
+        public byte bNumberOfFrame;
+    }
+
+    public enum SCANAPI_MODE
+    {
+        BW = 0,
+        COLOR = 2,
+        GRAY = 1
+    }
+
+    public struct SCANAPI_MODULE_CONTROL
+    {
+        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
+        public ZenlaVio.S602.SCANAPI_MOUDLE_ACTION action;
+        public uint dwTimes;
+    }
+
+    public enum SCANAPI_MODULE_STATUS
+    {
+        AT_HOME_POSITION = 0,
+        BACKWARDING = 2,
+        FOREWARDING = 1,
+        STALL = 3
+    }
+
+    public enum SCANAPI_MOUDLE_ACTION
+    {
+        BACK_TO_HOME = 3,
+        BACKWARD = 1,
+        FOREWARD = 0,
+        FREE_RUN = 2,
+        PARK = 4
+    }
+
+    /// <summary>
+    /// Values 0 to 10 with none skipped; carried in SCANAPI_DEVICE_STATUS.paper_status.
+    /// </summary>
+    public enum SCANAPI_PAPER_STATUS
+    {
+        COVER_OPENED = 7,
+        EJECTING = 4,
+        ERROR_FEEDING = 6,
+        JAM = 5,
+        LOADING = 3,
+        MULTIFEED = 9,
+        NO_PAPER = 0,
+        ON_DOCUMENT_TRAY = 2,
+        READY = 1,
+        SCANNING = 8,
+        XFER_CONDITION = 10
+    }
+
+    /// <summary>
+    /// Eight bytes: the 4-byte type tag followed by the 4-byte PortTypeInfo union, whose 2-byte
+    /// alignment needs no padding.
+    /// </summary>
+    public struct SCANAPI_PORT
+    {
+        public ZenlaVio.S602.SCANAPI_PORT_TYPE type;
+        public ZenlaVio.S602.PortTypeInfo info;
+    }
+
+    public struct SCANAPI_PORT_1394
+    {
+        public ushort w;
+    }
+
+    public struct SCANAPI_PORT_PARALLEL
+    {
+        public ushort wLPT;
+    }
+
+    public struct SCANAPI_PORT_SCSI
+    {
+        public ushort wAdapterID;
+        public ushort wLUN;
+    }
+
+    public enum SCANAPI_PORT_TYPE
+    {
+        TYPE_1394 = 3,
+        TYPE_PARALLEL = 0,
+        TYPE_SCSI = 2,
+        TYPE_USB = 1
+    }
+
+    public struct SCANAPI_PORT_USB
+    {
+        public ushort wVID;
+        public ushort wPID;
+    }
+
+    public enum SCANAPI_QUALITY
+    {
+        DRAFT = 1,
+        FINE = 2,
+        NORMAL = 0,
+        SLOW_MOTION = 3
+    }
+
+    /// <summary>
+    /// Pack 1 removes all padding, so the six short gains and offsets sit back to back and pBuffer
+    /// follows dwBytes with no alignment gap.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack=1)]
+    public struct SCANAPI_READ_ONE_IMAGE_LINE
+    {
+        public ZenlaVio.S602.ImageFlag Flag;
+        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
+        public ZenlaVio.S602.SCANAPI_MODE mode;
+        public uint dwDpi;
+        public short siRedGain;
+        public short siGreenGain;
+        public short siBlueGain;
+        public short siRedOffset;
+        public short siGreenOffset;
+        public short siBlueOffset;
+        public uint dwPixels;
+        public uint dwBytes;
+        public IntPtr pBuffer;
+    }
+
+    public struct SCANAPI_READ_SHADING_DATA
+    {
+        public uint dwPixels;
+        public uint dwBytes;
+        public IntPtr pBuffer;
+        /// <summary>
+        /// Crosses as a 4-byte Win32 BOOL.
+        /// </summary>
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool fPixelStyle;
+    }
+
+    /// <summary>
+    /// Values split by sign: every negative member names an error condition, SUCCESS is 0, and the
+    /// positive members report states or control signals such as NO_MORE_DATA (2) and STOP_SCAN
+    /// (11).
+    /// </summary>
+    public enum SCANAPI_RET
+    {
+        ABORT = 1,
+        ADF_COVER_OPENED = -82,
+        ADF_ERROR_FEEDING = -81,
+        ADF_XFER_CONDITION = 13,
+        DRIVER_BAD_FUNCTION = -96,
+        DRIVER_BAD_PARAMETER = -95,
+        DRIVER_BAD_SEQUENCE = -94,
+        DRIVER_BUSY = -100,
+        DRIVER_DRIVER_VERSION_MISMATCH = -93,
+        DRIVER_MODULE_STALL = -99,
+        DRIVER_PAPER_JAM = -98,
+        DRIVER_PAPER_NOT_READY = -97,
+        DRIVER_REGISTRY_ERROR = -83,
+        DRIVER_RESOURCE_LACK = -92,
+        GENERAL_ERROR = -89,
+        MODULE_BACKWARDING = 8,
+        MODULE_FOREWARDING = 7,
+        MULTIFEED_ENCOUNTED = -84,
+        MULTIFEED_FAILED = -85,
+        NO_MORE_DATA = 2,
+        NOEXTCAPS = 10,
+        PAPER_EJECTING = 4,
+        PAPER_LOADING = 3,
+        PAPER_NO_DOCUMENT_ON_FLATBED = 12,
+        PAPER_NOT_ON_DOCUMENT_TRAY = 5,
+        PAPER_OUT = 6,
+        SCANNER_LOCK = -86,
+        SCANNER_MALFUNCTION = -91,
+        SCANNER_NO_CALIBRATION_DATA = -88,
+        SCANNER_NOT_FOUND = -90,
+        SCANNER_NOT_FOUND_SOURCE = -87,
+        SKIP = 9,
+        STOP_SCAN = 11,
+        SUCCESS = 0
+    }
+
+    /// <summary>
+    /// unit sets how the doubles in xyOrigin and xySize are measured; with UNIT_INCH, an origin of
+    /// x = 1.0 and y = 0.5 means one inch and half an inch.
+    /// </summary>
+    public struct SCANAPI_SCAN_AREA
+    {
+        public ZenlaVio.S602.SCANAPI_XY xyOrigin;
+        public ZenlaVio.S602.SCANAPI_XY xySize;
+        public ZenlaVio.S602.SCANAPI_UNIT unit;
+    }
+
+    /// <summary>
+    /// wBitDepth is a ushort before a uint, so default layout inserts 2 bytes of padding and dwDpiX
+    /// lands at offset 16; fPreview crosses as a 4-byte BOOL.
+    /// </summary>
+    public struct SCANAPI_SCAN_PROPERTY
+    {
+        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
+        public ZenlaVio.S602.SCANAPI_MODE mode;
+        public ushort wBitDepth;
+        public uint dwDpiX;
+        public uint dwDpiY;
+        public ZenlaVio.S602.SCANAPI_SCAN_AREA scan_area;
+        public byte bBoundary;
+        [MarshalAs(UnmanagedType.Bool)]
+        public bool fPreview;
+    }
+
+    /// <summary>
+    /// Argument of SFT_pfnStartScan; only its flag word is declared.
+    /// </summary>
+    public struct SCANAPI_STARTSCAN
+    {
+        public ZenlaVio.S602.ScanFlag Flag;
+    }
+
+    /// <summary>
+    /// COUNT (5) follows the five sources 0 to 4 and equals the length of the pSourceCaps arrays.
+    /// </summary>
+    public enum SCANAPI_SOURCE
+    {
+        ADF = 3,
+        COUNT = 5,
+        NEGATIVE = 2,
+        POSITIVE = 1,
+        REFLECTION = 0,
+        SHEETFED = 4
+    }
+
+    public enum SCANAPI_UNIT
+    {
+        UNIT_300DPI = 0,
+        UNIT_CM = 2,
+        UNIT_INCH = 1,
+        UNIT_PIXEL = 3
+    }
+
+    public struct SCANAPI_VERSION_INFO
+    {
+        public ushort wMajor;
+        public ushort wMinor;
+        public ushort wRelease;
+        public ushort wBuilt;
+    }
+
+    public struct SCANAPI_XY
+    {
+        public double x;
+        public double y;
+    }
+
+    public delegate SCANAPI_RET SFT_pfnAdfControl(ZenlaVio.S602.SCANAPI_ADF_ACTION action);
+    /// <summary>
+    /// pdwTime is by ref, so the native side can read or overwrite the caller's value; fSet crosses
+    /// as a 4-byte BOOL.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnCalibratInterval(ZenlaVio.S602.SCANAPI_SOURCE source, uint dwDpi, ref uint pdwTime, [MarshalAs(UnmanagedType.Bool)] bool fSet);
+    public delegate SCANAPI_RET SFT_pfnCISCalibration(ZenlaVio.S602.SCANAPI_INPUT_SOURCE source);
+    public delegate SCANAPI_RET SFT_pfnCounterControl(ZenlaVio.S602.SCANAPI_SOURCE source, ref ZenlaVio.S602.SCANAPI_COUNTER_CONTROL pControl);
+    public delegate SCANAPI_RET SFT_pfnDoCalibration(ZenlaVio.S602.SCANAPI_SOURCE source);
+    public delegate SCANAPI_RET SFT_pfnEjectPaperControl(ZenlaVio.S602.SCANAPI_SOURCE source, ZenlaVio.S602.EJECT_PAPER_DIRECTION direction);
+    public delegate SCANAPI_RET SFT_pfnEndScan([MarshalAs(UnmanagedType.Bool)] bool fSet);
+    /// <summary>
+    /// The button ID comes back through the byte ref, while the SCANAPI_RET result reports the
+    /// outcome.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetButtonStatus(ref byte pbButtonID);
+    /// <summary>
+    /// ppInfo receives a native pointer; the memory behind it is not copied by the marshaller and
+    /// must be read by the caller.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetCalibrationInfo([MarshalAs(UnmanagedType.Bool)] bool fGetAll, ref IntPtr ppInfo);
+    public delegate SCANAPI_RET SFT_pfnGetCounterInfo(ZenlaVio.S602.SCANAPI_SOURCE source, ref ZenlaVio.S602.SCANAPI_COUNTER_INFO pInfo);
+    public delegate SCANAPI_RET SFT_pfnGetDeviceCapability(ref IntPtr ppdevice_capability);
+    /// <summary>
+    /// SizeParamIndex 1 makes the marshaller size the returned byte array from the pbDataLength
+    /// argument.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetDeviceSerialNumber([MarshalAs(UnmanagedType.LPArray, SizeParamIndex=1)] ref byte[] ppbData, ref byte pbDataLength);
+    /// <summary>
+    /// source goes by value and the packed 22-byte SCANAPI_DEVICE_STATUS by ref, so the status is
+    /// filled into the caller's variable.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetDeviceStatus(ZenlaVio.S602.SCANAPI_INPUT_SOURCE source, ref ZenlaVio.S602.SCANAPI_DEVICE_STATUS pdevice_status);
+    public delegate SCANAPI_RET SFT_pfnGetExtCapability(ref ZenlaVio.S602.SCANAPI_EXT_CAP pExtCap);
+    /// <summary>
+    /// Both structs cross by ref, so the native side can fill SCANAPI_IMAGE_INFO in the caller's
+    /// variable.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetImageLayout(ref ZenlaVio.S602.SCANAPI_SCAN_PROPERTY pscan_property, ref ZenlaVio.S602.SCANAPI_IMAGE_INFO pimage_info);
+    /// <summary>
+    /// Same as SFT_pfnGetExtCapability with a by-value source added as the second argument.
+    /// </summary>
+    public delegate SCANAPI_RET SFT_pfnGetNewExtCapability(ref ZenlaVio.S602.SCANAPI_EXT_CAP pExtCap, ZenlaVio.S602.SCANAPI_SOURCE source);
 }
