@@ -73,7 +73,7 @@ namespace ZenlaVio
         // Find USB device, No matter if drivers are ready
         public ScannerType GetConnectedScanner()
         {
-            return Win32.FindUSbDevice();
+            return Win32.FindUsbDevice();
         }
 
         public ScannerType GetOpenedScanner()
@@ -863,7 +863,7 @@ namespace ZenlaVio
         {
             var (vendor, product) = ScannerId.GetUsbId(type);
             if (string.IsNullOrEmpty(product)) return false;
-            return Win32.FindUSbDevice(vendor, product);
+            return Win32.FindUsbDevice(vendor, product);
         }
 
         static bool IsDriverReady(ScannerType type)

@@ -40,12 +40,12 @@ namespace ZenlaVio
         static extern bool SetupDiDestroyDeviceInfoList(IntPtr deviceInfoSet);
 
         // The first model whose USB ids are present, drivers or not
-        public static ScannerType FindUSbDevice()
+        public static ScannerType FindUsbDevice()
         {
             foreach (ScannerType type in Enum.GetValues(typeof(ScannerType)))
             {
                 var (vendor, product) = ScannerId.GetUsbId(type);
-                if (!string.IsNullOrEmpty(product) && FindUSbDevice(vendor, product))
+                if (!string.IsNullOrEmpty(product) && FindUsbDevice(vendor, product))
                 {
                     return type;
                 }
@@ -53,7 +53,7 @@ namespace ZenlaVio
             return ScannerType.None;
         }
 
-        public static bool FindUSbDevice(string vendor, string product)
+        public static bool FindUsbDevice(string vendor, string product)
         {
             return FindDevice(vendor, product, false);
         }

@@ -11,7 +11,7 @@ namespace ZenlaVio.S602
         private static SCANAPI_FUNCTION_TABLE _functionTable;
         public static event EventHandler<ButtonEventArgs> ButtonEvent;
 
-        private static readonly PFNCK_EVENT _callbakckFP = ScannerCallback;
+        private static readonly PFNCK_EVENT _callbackFP = ScannerCallback;
 
         /// <summary>
         /// 初始化掃描器與 SDK 物件
@@ -52,7 +52,7 @@ namespace ZenlaVio.S602
                     return error;
                 }
 
-                result = _functionTable.ScannerEventCallback(_callbakckFP, IntPtr.Zero, true);
+                result = _functionTable.ScannerEventCallback(_callbackFP, IntPtr.Zero, true);
 
                 if (result != SCANAPI_RET.SUCCESS)
                 {
@@ -92,7 +92,7 @@ namespace ZenlaVio.S602
 
             try
             {
-                var result = _functionTable.ScannerEventCallback(_callbakckFP, IntPtr.Zero, false);
+                var result = _functionTable.ScannerEventCallback(_callbackFP, IntPtr.Zero, false);
                 Logger.WriteLog(LOG_LEVEL.LL_TRACE_LOG, "S602 unregister event callback return=" + result);
 
                 result = _functionTable.Unregister();
