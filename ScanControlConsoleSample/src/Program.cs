@@ -64,14 +64,14 @@ namespace ScanControl_ConsoleSample
         private static void TestScan()
         {
             WriteLog("Scanning...");
-            int nTimeout = 300;
+            int nDpi = 300;
             ImageType imageType = ImageType.PNG;
             // If no input file name, control will use default file path.
             string myPictures = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             string sInputFileName = DateTime.Now.ToString("yyyyMMdd-HHmmss", CultureInfo.InvariantCulture) + ".png";
             sInputFileName = Path.Combine(myPictures, "PPScanner", sInputFileName);
 
-            ScanCompletedEventArgs e = scanControl.StartScanBlocking(nTimeout, imageType, sInputFileName);
+            ScanCompletedEventArgs e = scanControl.StartScanBlocking(nDpi, imageType, sInputFileName);
 
             if(e.Result == ReturnCode.Success)
             {

@@ -10,7 +10,7 @@ namespace WPF_ScanControl_Sample
         {
             InitializeComponent();
             _scanControl = scanControl;
-            tbTbTip.Text = "Please insert the calibration card or any blank card/paper, and click [Calibration].\r\n(Insert the card with blank side face up to the scanner)";
+            tbTip.Text = "Please insert the calibration card or any blank card/paper, and click [Calibration].\r\n(Insert the card with blank side face up to the scanner)";
         }
 
         private void BtnCalibrate_OnClick(object sender, RoutedEventArgs e)
