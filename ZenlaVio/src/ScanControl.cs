@@ -447,7 +447,7 @@ namespace ZenlaVio
         // Checks before an A6 scan, for StartScan and ScanForm
         internal static ReturnCode A6CheckScan(ScannerType currentScanner, int dpi)
         {
-            if (dpi < 300)
+            if (dpi < A6Manager.MIN_DPI)
             {
                 Logger.WriteLog(LOG_LEVEL.LL_SUB_FUNC, "A6StartScan() dpi is too small!");
                 return ReturnCode.InvalidParameter;
