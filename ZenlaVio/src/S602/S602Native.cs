@@ -146,13 +146,13 @@ namespace ZenlaVio.S602
         /// All four imports bind the same export through EntryPoint and differ only in which
         /// library is loaded; the result is a raw pointer that the caller must convert.
         /// </summary>
-        [DllImport(@"C:\Program Files (x86)\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        [DllImport(DLL_PATH_7P1_X64, EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
         public static extern IntPtr SAA_GetFunctionTable_7P1_X64();
-        [DllImport(@"C:\Program Files\Sollano\SollaNo Sheetfed Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        [DllImport(DLL_PATH_7P1_X86, EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
         public static extern IntPtr SAA_GetFunctionTable_7P1_X86();
-        [DllImport(@"C:\Program Files (x86)\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        [DllImport(DLL_PATH_7P3_X64, EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
         public static extern IntPtr SAA_GetFunctionTable_7P3_X64();
-        [DllImport(@"C:\Program Files\Sollano\SollaNo A6 Scanner\ScanAdvanced.dll", EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
+        [DllImport(DLL_PATH_7P3_X86, EntryPoint="SAA_GetFunctionTable", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto)]
         public static extern IntPtr SAA_GetFunctionTable_7P3_X86();
     }
 
