@@ -39,9 +39,9 @@ namespace ZenlaVio.A6
         /// while native code still holds the pointer.
         /// </summary>
         [DllImport(@"A6Native\Plsk_A6.dll", CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Unicode, SetLastError=false)]
-        internal static extern void IO_Scan(ushort m_BitPerPixel, ushort m_DPI, ushort m_Height, ushort m_Width, [MarshalAs(UnmanagedType.FunctionPtr)] ZenlaVio.A6.A6Native.ScanCallback pCallback);
+        internal static extern void IO_Scan(ushort m_BitPerPixel, ushort m_DPI, ushort m_Height, ushort m_Width, [MarshalAs(UnmanagedType.FunctionPtr)] ScanCallback pCallback);
         [DllImport(@"A6Native\Plsk_A6.dll", CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Unicode, SetLastError=false)]
-        internal static extern int IO_ScanEx(ushort m_BitPerPixel, ushort m_DPI, ushort m_Height, ushort m_Width, ushort m_LinesPerBlock, [MarshalAs(UnmanagedType.FunctionPtr)] ZenlaVio.A6.A6Native.ScanCallback pCallback, ushort m_ScanMode, ushort m_MinLine);
+        internal static extern int IO_ScanEx(ushort m_BitPerPixel, ushort m_DPI, ushort m_Height, ushort m_Width, ushort m_LinesPerBlock, [MarshalAs(UnmanagedType.FunctionPtr)] ScanCallback pCallback, ushort m_ScanMode, ushort m_MinLine);
 
         /// <summary>
         /// Marshalled as stdcall while the imports above are cdecl; each side of the boundary uses

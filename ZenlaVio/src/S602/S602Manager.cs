@@ -367,22 +367,22 @@ namespace ZenlaVio.S602
 
             if(is7p3u)
             {
-                dirPath = System.IO.Path.Combine(
+                dirPath = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                     @"Sollano\7p3U\");
             }
             else
             {
-                dirPath = System.IO.Path.Combine(
+                dirPath = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                     @"Sollano\7p1U\");
             }
 
-            if (System.IO.Directory.Exists(dirPath))
+            if (Directory.Exists(dirPath))
             {
                 int count = 0;
 
-                foreach (var file in System.IO.Directory.GetFiles(dirPath))
+                foreach (var file in Directory.GetFiles(dirPath))
                 {
                     if (file.EndsWith("SC300.shd") 
                         || file.EndsWith("SC600.shd") 
@@ -419,11 +419,11 @@ namespace ZenlaVio.S602
         {
             try
             {
-                var path = System.IO.Path.Combine(
+                var path = Path.Combine(
                         Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
                         @"SollaNo\SollaNo A6 Scanner\Calibrate.exe");
 
-                if (System.IO.File.Exists(path))
+                if (File.Exists(path))
                 {
                     // 啟動應用程式
                     Process process = new Process

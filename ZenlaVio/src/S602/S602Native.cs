@@ -32,7 +32,7 @@ namespace ZenlaVio.S602
         /// marshaller.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst=1)]
-        public ZenlaVio.S602.CalibrateCapability[] CapsArray;
+        public CalibrateCapability[] CapsArray;
     }
 
     /// <summary>
@@ -118,13 +118,13 @@ namespace ZenlaVio.S602
     public struct PortTypeInfo
     {
         [FieldOffset(0)]
-        public ZenlaVio.S602.SCANAPI_PORT_PARALLEL port_parallel;
+        public SCANAPI_PORT_PARALLEL port_parallel;
         [FieldOffset(0)]
-        public ZenlaVio.S602.SCANAPI_PORT_USB port_usb;
+        public SCANAPI_PORT_USB port_usb;
         [FieldOffset(0)]
-        public ZenlaVio.S602.SCANAPI_PORT_SCSI port_scsi;
+        public SCANAPI_PORT_SCSI port_scsi;
         [FieldOffset(0)]
-        public ZenlaVio.S602.SCANAPI_PORT_1394 port_1394;
+        public SCANAPI_PORT_1394 port_1394;
     }
 
     /// <summary>
@@ -170,7 +170,7 @@ namespace ZenlaVio.S602
     {
         public IntPtr pInfo;
         public IntPtr pProperty;
-        public ZenlaVio.S602.CallbackDataUnion Union;
+        public CallbackDataUnion Union;
         public uint dwLines;
     }
 
@@ -209,7 +209,7 @@ namespace ZenlaVio.S602
     public struct SAA_MULTI_STREAM_LIMIT
     {
         public uint dwMaxDpi;
-        public ZenlaVio.S602.SCANAPI_MODE Mode;
+        public SCANAPI_MODE Mode;
     }
 
     /// <summary>
@@ -217,15 +217,15 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SAA_MULTI_STREAM_SETTING
     {
-        public ZenlaVio.S602.MultiStreamSettingFlag Flag;
+        public MultiStreamSettingFlag Flag;
     }
 
     public struct SAA_SOURCE_CAP
     {
-        public ZenlaVio.S602.HardwareCapability HwCap;
-        public ZenlaVio.S602.SoftwareCapability SwCap;
-        public ZenlaVio.S602.Filter Filter;
-        public ZenlaVio.S602.SAA_MULTI_STREAM_LIMIT MultiStreamLimit;
+        public HardwareCapability HwCap;
+        public SoftwareCapability SwCap;
+        public Filter Filter;
+        public SAA_MULTI_STREAM_LIMIT MultiStreamLimit;
         public uint dwMaxPaperLength;
     }
 
@@ -235,13 +235,13 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SAA_START_MULTI_STREAM_SCAN
     {
-        public ZenlaVio.S602.MultiStreamScanFlag Flag;
-        public ZenlaVio.S602.SAA_CALLBACK pfnData;
+        public MultiStreamScanFlag Flag;
+        public SAA_CALLBACK pfnData;
         public IntPtr pMap;
         public double dbMultiFeedHeight;
         public IntPtr pUserData;
         public ushort ScanCount;
-        public ZenlaVio.S602.MultiStreamScanAdvancedFlag advance_flag;
+        public MultiStreamScanAdvancedFlag advance_flag;
         public byte bMultiExposureTimes;
         public byte bIndexOfFrame;
     }
@@ -251,7 +251,7 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SAADropoutUIInfo
     {
-        public ZenlaVio.S602.DropoutUiFlag Flag;
+        public DropoutUiFlag Flag;
     }
 
     public enum SCANAPI_ADF_ACTION
@@ -300,13 +300,13 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_COUNTER_CONTROL
     {
-        public ZenlaVio.S602.SCANAPI_COUNTER_ACTION action;
-        public ZenlaVio.S602.SCANAPI_COUNTER_DATA data;
+        public SCANAPI_COUNTER_ACTION action;
+        public SCANAPI_COUNTER_DATA data;
     }
 
     public struct SCANAPI_COUNTER_DATA
     {
-        public ZenlaVio.S602.SCANAPI_COUNTER_TYPE type;
+        public SCANAPI_COUNTER_TYPE type;
         public uint dwTims;
     }
 
@@ -340,10 +340,10 @@ namespace ZenlaVio.S602
         [MarshalAs(UnmanagedType.ByValArray, ArraySubType=UnmanagedType.SysUInt, SizeConst=5)]
         public IntPtr[] pSourceCaps;
         public uint dwLampOffTime;
-        public ZenlaVio.S602.SCANAPI_VERSION_INFO verFW;
-        public ZenlaVio.S602.SCANAPI_VERSION_INFO verDll;
-        public ZenlaVio.S602.SCANAPI_VERSION_INFO verDriver;
-        public ZenlaVio.S602.SCANAPI_PORT port;
+        public SCANAPI_VERSION_INFO verFW;
+        public SCANAPI_VERSION_INFO verDll;
+        public SCANAPI_VERSION_INFO verDriver;
+        public SCANAPI_PORT port;
         public byte bButton;
         [MarshalAs(UnmanagedType.Bool)]
         public bool fIsCIS;
@@ -358,12 +358,12 @@ namespace ZenlaVio.S602
     [StructLayout(LayoutKind.Sequential, Pack=1)]
     public struct SCANAPI_DEVICE_STATUS
     {
-        public ZenlaVio.S602.DeviceRequestFlag request;
-        public ZenlaVio.S602.SCANAPI_LAMP_STATUS lamp_status;
+        public DeviceRequestFlag request;
+        public SCANAPI_LAMP_STATUS lamp_status;
         public uint dwTime2LampStable;
         public uint dwStableTimeForLamp;
-        public ZenlaVio.S602.SCANAPI_MODULE_STATUS module_status;
-        public ZenlaVio.S602.SCANAPI_PAPER_STATUS paper_status;
+        public SCANAPI_MODULE_STATUS module_status;
+        public SCANAPI_PAPER_STATUS paper_status;
     }
 
     /// <summary>
@@ -379,7 +379,7 @@ namespace ZenlaVio.S602
 
     public struct SCANAPI_EXT_CAP
     {
-        public ZenlaVio.S602.OldDriverCapability Capability;
+        public OldDriverCapability Capability;
     }
 
     /// <summary>
@@ -395,54 +395,54 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_FUNCTION_TABLE
     {
-        public ZenlaVio.S602.SFT_pfnRegister Register;
-        public ZenlaVio.S602.SFT_pfnUnregister Unregister;
-        public ZenlaVio.S602.SFT_pfnLock Lock;
-        public ZenlaVio.S602.SFT_pfnGetDeviceCapability GetDeviceCapability;
-        public ZenlaVio.S602.SFT_pfnGetDeviceStatus GetDeviceStatus;
-        public ZenlaVio.S602.SFT_pfnGetImageLayout GetImageLayout;
-        public ZenlaVio.S602.SFT_pfnStartScan StartScan;
-        public ZenlaVio.S602.SFT_pfnRead Read;
-        public ZenlaVio.S602.SFT_pfnStopScan StopScan;
-        public ZenlaVio.S602.SFT_pfnGetButtonStatus GetButtonStatus;
-        public ZenlaVio.S602.SFT_pfnTestUnitReady TestUnitReady;
-        public ZenlaVio.S602.SFT_pfnPrecalibration PreCalibration;
-        public ZenlaVio.S602.SFT_pfnLedControl LedControl;
-        public ZenlaVio.S602.SFT_pfnAdfControl AdfControl;
-        public ZenlaVio.S602.SFT_pfnLampControl LampControl;
-        public ZenlaVio.S602.SFT_pfnMotorControl MotorControl;
-        public ZenlaVio.S602.SFT_pfnModuleControl ModuleControl;
-        public ZenlaVio.S602.SFT_pfnReadCalibration ReadCalibration;
-        public ZenlaVio.S602.SFT_pfnScannerOrigin ScannerOrigin;
-        public ZenlaVio.S602.SFT_pfnWarmUpTime WarmUpTime;
-        public ZenlaVio.S602.SFT_pfnLampOffTime LampOffTime;
-        public ZenlaVio.S602.SFT_pfnReadOneImageLine ReadOneImageLine;
-        public ZenlaVio.S602.SFT_pfnReset Reset;
-        public ZenlaVio.S602.SFT_pfnCISCalibration CisCalibration;
-        public ZenlaVio.S602.SFT_pfnDoCalibration DoCalibration;
-        public ZenlaVio.S602.SFT_pfnGetCalibrationInfo GetCalibrationInfo;
-        public ZenlaVio.S602.SFT_pfnGetRegistryPath GetRegistryPath;
-        public ZenlaVio.S602.SFT_pfnGetExtCapability GetExtCapability;
-        public ZenlaVio.S602.SFT_pfnSAAGetCaps SaaGetCaps;
-        public ZenlaVio.S602.SFT_pfnSAAStartScan SaaStartScan;
-        public ZenlaVio.S602.SFT_pfnScannerEventCallback ScannerEventCallback;
-        public ZenlaVio.S602.SFT_pfnUpgradeFirmware UpgradeFirmware;
-        public ZenlaVio.S602.SFT_pfnGetDeviceSerialNumber GetDeviceSerialNumber;
-        public ZenlaVio.S602.SFT_pfnReadDuplex ReadDuplex;
-        public ZenlaVio.S602.SFT_pfnGetNewExtCapability GetNewExtCapability;
-        public ZenlaVio.S602.SFT_pfnEjectPaperControl EjectPaperControl;
-        public ZenlaVio.S602.SFT_pfnSetPaperSize SetPaperSize;
-        public ZenlaVio.S602.SFT_pfnGetCounterInfo GetCounterInfo;
-        public ZenlaVio.S602.SFT_pfnCounterControl CounterControl;
-        public ZenlaVio.S602.SFT_pfnEndScan EndScan;
-        public ZenlaVio.S602.SFT_pfnCalibratInterval CalibratInterval;
-        public ZenlaVio.S602.SFT_pfnRegisterWia RegisterWia;
-        public ZenlaVio.S602.SFT_pfnUnregisterWia UnregisterWia;
-        public ZenlaVio.S602.SFT_pfnShowColorDropoutUI ShowColorDropoutUi;
+        public SFT_pfnRegister Register;
+        public SFT_pfnUnregister Unregister;
+        public SFT_pfnLock Lock;
+        public SFT_pfnGetDeviceCapability GetDeviceCapability;
+        public SFT_pfnGetDeviceStatus GetDeviceStatus;
+        public SFT_pfnGetImageLayout GetImageLayout;
+        public SFT_pfnStartScan StartScan;
+        public SFT_pfnRead Read;
+        public SFT_pfnStopScan StopScan;
+        public SFT_pfnGetButtonStatus GetButtonStatus;
+        public SFT_pfnTestUnitReady TestUnitReady;
+        public SFT_pfnPrecalibration PreCalibration;
+        public SFT_pfnLedControl LedControl;
+        public SFT_pfnAdfControl AdfControl;
+        public SFT_pfnLampControl LampControl;
+        public SFT_pfnMotorControl MotorControl;
+        public SFT_pfnModuleControl ModuleControl;
+        public SFT_pfnReadCalibration ReadCalibration;
+        public SFT_pfnScannerOrigin ScannerOrigin;
+        public SFT_pfnWarmUpTime WarmUpTime;
+        public SFT_pfnLampOffTime LampOffTime;
+        public SFT_pfnReadOneImageLine ReadOneImageLine;
+        public SFT_pfnReset Reset;
+        public SFT_pfnCISCalibration CisCalibration;
+        public SFT_pfnDoCalibration DoCalibration;
+        public SFT_pfnGetCalibrationInfo GetCalibrationInfo;
+        public SFT_pfnGetRegistryPath GetRegistryPath;
+        public SFT_pfnGetExtCapability GetExtCapability;
+        public SFT_pfnSAAGetCaps SaaGetCaps;
+        public SFT_pfnSAAStartScan SaaStartScan;
+        public SFT_pfnScannerEventCallback ScannerEventCallback;
+        public SFT_pfnUpgradeFirmware UpgradeFirmware;
+        public SFT_pfnGetDeviceSerialNumber GetDeviceSerialNumber;
+        public SFT_pfnReadDuplex ReadDuplex;
+        public SFT_pfnGetNewExtCapability GetNewExtCapability;
+        public SFT_pfnEjectPaperControl EjectPaperControl;
+        public SFT_pfnSetPaperSize SetPaperSize;
+        public SFT_pfnGetCounterInfo GetCounterInfo;
+        public SFT_pfnCounterControl CounterControl;
+        public SFT_pfnEndScan EndScan;
+        public SFT_pfnCalibratInterval CalibratInterval;
+        public SFT_pfnRegisterWia RegisterWia;
+        public SFT_pfnUnregisterWia UnregisterWia;
+        public SFT_pfnShowColorDropoutUI ShowColorDropoutUi;
         /// <summary>
         /// Last slot of the layout; any native entry beyond it is not read.
         /// </summary>
-        public ZenlaVio.S602.SFT_pfnIsScaning IsScaning;
+        public SFT_pfnIsScaning IsScaning;
     }
 
     public enum SCANAPI_GRAY_CHANNEL
@@ -466,7 +466,7 @@ namespace ZenlaVio.S602
 
     public struct SCANAPI_INPUT_SOURCE
     {
-        public ZenlaVio.S602.SCANAPI_SOURCE source;
+        public SCANAPI_SOURCE source;
         public uint dwLens;
     }
 
@@ -486,10 +486,10 @@ namespace ZenlaVio.S602
 
     public struct SCANAPI_LENS_CAPABILITY
     {
-        public ZenlaVio.S602.SCANAPI_DPI_DEF xDpi;
-        public ZenlaVio.S602.SCANAPI_DPI_DEF yDpi;
-        public ZenlaVio.S602.SCANAPI_XY xyMinScanSize;
-        public ZenlaVio.S602.SCANAPI_XY xyMaxScanSize;
+        public SCANAPI_DPI_DEF xDpi;
+        public SCANAPI_DPI_DEF yDpi;
+        public SCANAPI_XY xyMinScanSize;
+        public SCANAPI_XY xyMaxScanSize;
         public uint dwLampStableTime;
         public int lLeftAdjust;
         public int lUpAdjust;
@@ -506,8 +506,8 @@ namespace ZenlaVio.S602
 
     public struct SCANAPI_MODULE_CONTROL
     {
-        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
-        public ZenlaVio.S602.SCANAPI_MOUDLE_ACTION action;
+        public SCANAPI_INPUT_SOURCE source;
+        public SCANAPI_MOUDLE_ACTION action;
         public uint dwTimes;
     }
 
@@ -552,8 +552,8 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_PORT
     {
-        public ZenlaVio.S602.SCANAPI_PORT_TYPE type;
-        public ZenlaVio.S602.PortTypeInfo info;
+        public SCANAPI_PORT_TYPE type;
+        public PortTypeInfo info;
     }
 
     public struct SCANAPI_PORT_1394
@@ -601,9 +601,9 @@ namespace ZenlaVio.S602
     [StructLayout(LayoutKind.Sequential, Pack=1)]
     public struct SCANAPI_READ_ONE_IMAGE_LINE
     {
-        public ZenlaVio.S602.ImageFlag Flag;
-        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
-        public ZenlaVio.S602.SCANAPI_MODE mode;
+        public ImageFlag Flag;
+        public SCANAPI_INPUT_SOURCE source;
+        public SCANAPI_MODE mode;
         public uint dwDpi;
         public short siRedGain;
         public short siGreenGain;
@@ -677,9 +677,9 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_SCAN_AREA
     {
-        public ZenlaVio.S602.SCANAPI_XY xyOrigin;
-        public ZenlaVio.S602.SCANAPI_XY xySize;
-        public ZenlaVio.S602.SCANAPI_UNIT unit;
+        public SCANAPI_XY xyOrigin;
+        public SCANAPI_XY xySize;
+        public SCANAPI_UNIT unit;
     }
 
     /// <summary>
@@ -688,12 +688,12 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_SCAN_PROPERTY
     {
-        public ZenlaVio.S602.SCANAPI_INPUT_SOURCE source;
-        public ZenlaVio.S602.SCANAPI_MODE mode;
+        public SCANAPI_INPUT_SOURCE source;
+        public SCANAPI_MODE mode;
         public ushort wBitDepth;
         public uint dwDpiX;
         public uint dwDpiY;
-        public ZenlaVio.S602.SCANAPI_SCAN_AREA scan_area;
+        public SCANAPI_SCAN_AREA scan_area;
         public byte bBoundary;
         [MarshalAs(UnmanagedType.Bool)]
         public bool fPreview;
@@ -704,7 +704,7 @@ namespace ZenlaVio.S602
     /// </summary>
     public struct SCANAPI_STARTSCAN
     {
-        public ZenlaVio.S602.ScanFlag Flag;
+        public ScanFlag Flag;
     }
 
     /// <summary>
@@ -742,16 +742,16 @@ namespace ZenlaVio.S602
         public double y;
     }
 
-    public delegate SCANAPI_RET SFT_pfnAdfControl(ZenlaVio.S602.SCANAPI_ADF_ACTION action);
+    public delegate SCANAPI_RET SFT_pfnAdfControl(SCANAPI_ADF_ACTION action);
     /// <summary>
     /// pdwTime is by ref, so the native side can read or overwrite the caller's value; fSet crosses
     /// as a 4-byte BOOL.
     /// </summary>
-    public delegate SCANAPI_RET SFT_pfnCalibratInterval(ZenlaVio.S602.SCANAPI_SOURCE source, uint dwDpi, ref uint pdwTime, [MarshalAs(UnmanagedType.Bool)] bool fSet);
-    public delegate SCANAPI_RET SFT_pfnCISCalibration(ZenlaVio.S602.SCANAPI_INPUT_SOURCE source);
-    public delegate SCANAPI_RET SFT_pfnCounterControl(ZenlaVio.S602.SCANAPI_SOURCE source, ref ZenlaVio.S602.SCANAPI_COUNTER_CONTROL pControl);
-    public delegate SCANAPI_RET SFT_pfnDoCalibration(ZenlaVio.S602.SCANAPI_SOURCE source);
-    public delegate SCANAPI_RET SFT_pfnEjectPaperControl(ZenlaVio.S602.SCANAPI_SOURCE source, ZenlaVio.S602.EJECT_PAPER_DIRECTION direction);
+    public delegate SCANAPI_RET SFT_pfnCalibratInterval(SCANAPI_SOURCE source, uint dwDpi, ref uint pdwTime, [MarshalAs(UnmanagedType.Bool)] bool fSet);
+    public delegate SCANAPI_RET SFT_pfnCISCalibration(SCANAPI_INPUT_SOURCE source);
+    public delegate SCANAPI_RET SFT_pfnCounterControl(SCANAPI_SOURCE source, ref SCANAPI_COUNTER_CONTROL pControl);
+    public delegate SCANAPI_RET SFT_pfnDoCalibration(SCANAPI_SOURCE source);
+    public delegate SCANAPI_RET SFT_pfnEjectPaperControl(SCANAPI_SOURCE source, EJECT_PAPER_DIRECTION direction);
     public delegate SCANAPI_RET SFT_pfnEndScan([MarshalAs(UnmanagedType.Bool)] bool fSet);
     /// <summary>
     /// The button ID comes back through the byte ref, while the SCANAPI_RET result reports the
@@ -763,7 +763,7 @@ namespace ZenlaVio.S602
     /// must be read by the caller.
     /// </summary>
     public delegate SCANAPI_RET SFT_pfnGetCalibrationInfo([MarshalAs(UnmanagedType.Bool)] bool fGetAll, ref IntPtr ppInfo);
-    public delegate SCANAPI_RET SFT_pfnGetCounterInfo(ZenlaVio.S602.SCANAPI_SOURCE source, ref ZenlaVio.S602.SCANAPI_COUNTER_INFO pInfo);
+    public delegate SCANAPI_RET SFT_pfnGetCounterInfo(SCANAPI_SOURCE source, ref SCANAPI_COUNTER_INFO pInfo);
     public delegate SCANAPI_RET SFT_pfnGetDeviceCapability(ref IntPtr ppdevice_capability);
     /// <summary>
     /// SizeParamIndex 1 makes the marshaller size the returned byte array from the pbDataLength
@@ -774,15 +774,15 @@ namespace ZenlaVio.S602
     /// source goes by value and the packed 22-byte SCANAPI_DEVICE_STATUS by ref, so the status is
     /// filled into the caller's variable.
     /// </summary>
-    public delegate SCANAPI_RET SFT_pfnGetDeviceStatus(ZenlaVio.S602.SCANAPI_INPUT_SOURCE source, ref ZenlaVio.S602.SCANAPI_DEVICE_STATUS pdevice_status);
-    public delegate SCANAPI_RET SFT_pfnGetExtCapability(ref ZenlaVio.S602.SCANAPI_EXT_CAP pExtCap);
+    public delegate SCANAPI_RET SFT_pfnGetDeviceStatus(SCANAPI_INPUT_SOURCE source, ref SCANAPI_DEVICE_STATUS pdevice_status);
+    public delegate SCANAPI_RET SFT_pfnGetExtCapability(ref SCANAPI_EXT_CAP pExtCap);
     /// <summary>
     /// Both structs cross by ref, so the native side can fill SCANAPI_IMAGE_INFO in the caller's
     /// variable.
     /// </summary>
-    public delegate SCANAPI_RET SFT_pfnGetImageLayout(ref ZenlaVio.S602.SCANAPI_SCAN_PROPERTY pscan_property, ref ZenlaVio.S602.SCANAPI_IMAGE_INFO pimage_info);
+    public delegate SCANAPI_RET SFT_pfnGetImageLayout(ref SCANAPI_SCAN_PROPERTY pscan_property, ref SCANAPI_IMAGE_INFO pimage_info);
     /// <summary>
     /// Same as SFT_pfnGetExtCapability with a by-value source added as the second argument.
     /// </summary>
-    public delegate SCANAPI_RET SFT_pfnGetNewExtCapability(ref ZenlaVio.S602.SCANAPI_EXT_CAP pExtCap, ZenlaVio.S602.SCANAPI_SOURCE source);
+    public delegate SCANAPI_RET SFT_pfnGetNewExtCapability(ref SCANAPI_EXT_CAP pExtCap, SCANAPI_SOURCE source);
 }
